@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIStageEditor : MonoBehaviour {
+    void Start()
+    { }
+    void Update()
+    { }
+
+}
