@@ -30,7 +30,7 @@ public class CoinItem : Item {
 			// plus "Coin", and a new realCoin is drawn on every assignment.
 			_coin = value;
 			if(_coin != null) {
-				if(string.IsNullOrEmpty(_coin.coinNo) && _coin.rank != CoinRank.UNDEFINED) {
+				if(string.IsNullOrEmpty(_coin.coinNo) && _coin.rank != CoinRank.Undefined) {
 					List<Coin> coins = DataManager.instance.GetRandomCoins(_coin.rank, elemType, 1);
 					if(coins.Count > 0)
 						realCoin = coins[0];

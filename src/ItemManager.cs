@@ -618,7 +618,7 @@ public class ItemManager : MonoBehaviour
 
     public bool UpdateShopItem(ShopItem item)
     {
-        if (item.isUsable && item.intervalTime != Interval.Unlimited && System.DateTime.Now >= TimeManager.GetNextTime(item.lastInitTime, item.intervalTime))
+        if (item.isUsable && item.intervalTime != TimeInterval.Unlimited && System.DateTime.Now >= TimeManager.GetNextTime(item.lastInitTime, item.intervalTime))
         {
             item.Renewal();
             return true;

@@ -782,12 +782,12 @@ public class SqliteDataManager : DataManager {
 			while( reader.Read() ) {
 				float currTime = reader.GetFloat( 0 );
 
-				// Rows sharing a TimeFrame are meant to merge into one StageFrame. The check uses
-				// i > 1, so it compares only when at least two frames exist. The second row
-				// therefore always starts a new frame, even when its time equals the first.
+				// Rows sharing a TimeFrame merge into one StageFrame: once a frame exists, a row
+				// whose time equals the last frame's time is added to that frame instead of
+				// starting a new one.
 				int i = prevStage.unitFrameList.Count;
 				StageFrame stageFrame;
-				if( i > 1 ) {
+				if( i > 0 ) {
 					if( prevStage.unitFrameList[i-1].frameTime == currTime ) {
 						--i;
 						stageFrame = prevStage.unitFrameList[i];
@@ -908,9 +908,9 @@ public class SqliteDataManager : DataManager {
 
 				int i = stage.unitFrameList.Count;
 				StageFrame stageFrame;
-				// The same i > 1 merge rule as in GetPrevStage: the second row never merges into
-				// the first frame.
-				if( i > 1 ) {
+				// The same merge rule as in GetPrevStage: a row with the last frame's time joins
+				// that frame.
+				if( i > 0 ) {
 					if( stage.unitFrameList[i-1].frameTime == currTime ) {
 						--i;
 						stageFrame = stage.unitFrameList[i];

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 
 /// <summary>
 /// Controller for the regular stage: the play timer counts up with no expiry callback, so play ends

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Stores;
 
 /// <summary>
 /// Timed bonus dungeon: always ends as a success, either when time runs out or when enemies are

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Stores;
 
 /// <summary>
 /// Raid controller: the player places the ally portal and may move it again after a cooldown.

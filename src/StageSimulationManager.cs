@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 
 /// <summary>
 /// Simulated match against another player; timeout ends as a draw.

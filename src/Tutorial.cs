@@ -43,4 +43,5 @@ public enum Tutorial
     SwampStage,
 
     AppReview,
+    Basic,
 }

@@ -17,7 +17,7 @@ public class UIChest : UIItem
 	#region property
 
 	/// <summary>
-	/// ChestType.None shows the empty sprite; every other type selects typeSpriteName[type - 1], so
+	/// ElementType.None shows the empty sprite; every other type selects typeSpriteName[type - 1], so
 	/// the array must hold one entry per non-None type in enum order.
 	/// </summary>
 	public Chest chest
@@ -28,7 +28,7 @@ public class UIChest : UIItem
 
 			if (typeImg != null)
 			{
-				if (value.type != ChestType.None)
+				if (value.type != ElementType.None)
 				{
 					typeImg.spriteName = typeSpriteName[(int)value.type - 1];
 				}

@@ -306,7 +306,7 @@ public class UICoinSlot : MonoBehaviour
 			if (coin != null)
 				coin.OnClickCoin();
 		}
-		else if(TutorialManager.instance.currentTutorial != TutorialType.None)
+		else if(TutorialManager.instance.currentTutorial != Tutorial.None)
 		{
 			if(coin != null)
 				coin.OnClickCoin();

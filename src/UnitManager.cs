@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DK;
 
 public class UnitManager : MonoBehaviour
 {

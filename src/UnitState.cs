@@ -1,5 +1,5 @@
 /// <summary>
-/// Values are implicit and run from Idle = 0 to Destroy = 8. Inserting a member renumbers those
+/// Values are implicit and run from Idle = 0 to Stop = 9. Inserting a member renumbers those
 /// after it.
 /// </summary>
 public enum UnitState
@@ -12,5 +12,6 @@ public enum UnitState
     Enter,      // 등장
     Stunned,    // 스턴
     Cast,       // 캐스팅
-    Destroy     // 파괴
+    Destroy,    // 파괴
+    Stop
 }

@@ -1,0 +1,8 @@
+/// <summary>
+/// One face of a coin: a unit or a magic.
+/// </summary>
+public interface CoinSide {
+	string no { get; set; }
+	int level { get; set; }
+	ElementType type { get; set; }
+}

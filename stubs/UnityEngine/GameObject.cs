@@ -1,0 +1,104 @@
+// Stand-in of the Unity engine (GameObject): components, active state (OnEnable/OnDisable),
+// AddComponent (Awake/OnEnable at once when active), GetComponent(s)/InChildren/InParent.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public sealed class GameObject : Object {
+		internal readonly List<Component> components = new List<Component>();
+		internal bool activeSelfValue = true;
+		internal bool keep;   // DontDestroyOnLoad (on a root)
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, false) { }
+		public GameObject(string name, params Type[] components) : this(name, false) {
+			foreach (Type t in components) AddComponent(t);
+		}
+		internal GameObject(string name, bool unused) {
+			this.name = name;
+			Attach(new Transform());
+			Engine.objects.Add(this);
+		}
+
+		public Transform transform { get { return (Transform)components[0]; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return activeSelfValue; } }
+		public bool activeInHierarchy {
+			get {
+				for (Transform t = transform; t != null; t = t.parentValue)
+					if (!t.gameObject.activeSelfValue) return false;
+				return true;
+			}
+		}
+
+		public void SetActive(bool value) {
+			if (activeSelfValue == value) return;
+			bool was = activeInHierarchy;
+			activeSelfValue = value;
+			bool now = activeInHierarchy;
+			if (was != now) {
+				if (now) Engine.Activate(this);
+				else Engine.Deactivate(this);
+			}
+		}
+
+		internal void Attach(Component c) {
+			c.owner = this;
+			components.Add(c);
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type type) {
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(r.type) == null) AddComponent(r.type);
+			Component c = (Component)Activator.CreateInstance(type, true);
+			Attach(c);
+			if (c is MonoBehaviour mb && activeInHierarchy) Engine.Wake(mb);
+			return c;
+		}
+
+		public T GetComponent<T>() {
+			foreach (Component c in components) if (!c.destroyed && c is T t) return t;
+			return default(T);
+		}
+		public Component GetComponent(Type type) {
+			foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+		public T[] GetComponents<T>() {
+			List<T> list = new List<T>();
+			foreach (Component c in components) if (!c.destroyed && c is T t) list.Add(t);
+			return list.ToArray();
+		}
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive) {
+			if (!includeInactive && !activeInHierarchy) return default(T);
+			T found = GetComponent<T>();
+			if (found != null) return found;
+			foreach (Transform child in transform.children) {
+				found = child.gameObject.GetComponentInChildren<T>(includeInactive);
+				if (found != null) return found;
+			}
+			return default(T);
+		}
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) {
+			List<T> list = new List<T>();
+			Collect(list, includeInactive);
+			return list.ToArray();
+		}
+		void Collect<T>(List<T> list, bool includeInactive) {
+			if (!includeInactive && !activeInHierarchy) return;
+			list.AddRange(GetComponents<T>());
+			foreach (Transform child in transform.children) child.gameObject.Collect(list, includeInactive);
+		}
+		public T GetComponentInParent<T>() {
+			for (Transform t = transform; t != null; t = t.parentValue) {
+				if (!t.gameObject.activeInHierarchy) continue;
+				T found = t.gameObject.GetComponent<T>();
+				if (found != null) return found;
+			}
+			return default(T);
+		}
+	}
+}
