@@ -15,8 +15,6 @@ public class GAMEManager : MonoBehaviour {
 	/// The database version the init script builds; an older database is updated up to it.
 	/// </summary>
 	public const string dbVersion = "1.50";
-	public const string tutorialSceneName = "Tutorial";
-	public const string raidSceneName = "Raid";
 
 	public static GAMEManager instance { get; private set; }
 
@@ -302,7 +300,7 @@ public class GAMEManager : MonoBehaviour {
 	public void FinishIntro() {
 		if (StoryManager.instance.storyProcess == StoryManager.startIntroProcess) {
 			Debug.Log("[GAMEManager] loading the tutorial stage");
-			SceneManager.LoadScene(tutorialSceneName);
+			SceneManager.LoadScene(StageManager.tutorialSceneName);
 		}
 		else {
 			ShowIntro(IntroState.Finish);
@@ -342,7 +340,7 @@ public class GAMEManager : MonoBehaviour {
 		pvpMgr.currRaidCount++;
 		user.SetClearStage(PvPManager.raidRegion, pvpMgr.currRaidCount);
 		Debug.Log("[GAMEManager] raid " + currDungeon.stageNo + ", attempt " + pvpMgr.currRaidCount);
-		SceneManager.LoadScene(raidSceneName);
+		SceneManager.LoadScene(StageManager.raidSceneName);
 	}
 
 	public void GoToReviewLink() {

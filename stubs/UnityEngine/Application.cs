@@ -60,7 +60,7 @@ namespace UnityEngine {
 
 	public static class Screen {
 		public static int width { get { return 720; } }
-		public static int height { get { return 1280; } }
+		internal const int height = 1280;
 	}
 
 	public enum KeyCode { Escape = 27 }

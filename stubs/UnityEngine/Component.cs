@@ -1,7 +1,5 @@
 // Stand-in of the Unity engine (Component, Behaviour): the component's GameObject and the
 // GetComponent shortcuts; Behaviour.enabled calling OnEnable/OnDisable.
-using System;
-
 namespace UnityEngine {
 	public class Component : Object {
 		internal GameObject owner;
@@ -15,12 +13,9 @@ namespace UnityEngine {
 		}
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
 	}
 

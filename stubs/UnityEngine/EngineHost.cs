@@ -206,7 +206,7 @@ namespace UnityEngine {
 
 		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine, Coroutine which) {
 			foreach (Coroutine co in coroutines)
-				if (co.owner == owner && (routine == null || co.routine == routine) && (which == null || co == which)) co.done = true;
+				if (ReferenceEquals(co.owner, owner) && (routine == null || co.routine == routine) && (which == null || co == which)) co.done = true;
 		}
 
 		// runs the routine until it yields something to wait for, or ends
@@ -245,7 +245,7 @@ namespace UnityEngine {
 			if (y is WaitForEndOfFrame) return endOfFrame;
 			if (endOfFrame) return false;
 			if (y is Coroutine other) return other.done;
-			if (y is AsyncOperation op) return op.isDone;
+			if (y is AsyncOperation op) return op.done;
 			if (Time.frameCount <= co.waitFrame) return false;
 			if (y is WaitForSeconds) return Time.time >= co.waitUntil;
 			return true;

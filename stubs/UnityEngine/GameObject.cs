@@ -11,9 +11,6 @@ namespace UnityEngine {
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false) {
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool unused) {
 			this.name = name;
 			Attach(new Transform());
@@ -21,7 +18,6 @@ namespace UnityEngine {
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy {
 			get {
@@ -48,7 +44,7 @@ namespace UnityEngine {
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type type) {
+		internal Component AddComponent(Type type) {
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				if (GetComponent(r.type) == null) AddComponent(r.type);
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -61,7 +57,7 @@ namespace UnityEngine {
 			foreach (Component c in components) if (!c.destroyed && c is T t) return t;
 			return default(T);
 		}
-		public Component GetComponent(Type type) {
+		internal Component GetComponent(Type type) {
 			foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
@@ -70,27 +66,25 @@ namespace UnityEngine {
 			foreach (Component c in components) if (!c.destroyed && c is T t) list.Add(t);
 			return list.ToArray();
 		}
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) {
-			if (!includeInactive && !activeInHierarchy) return default(T);
+		public T GetComponentInChildren<T>() {
+			if (!activeInHierarchy) return default(T);
 			T found = GetComponent<T>();
 			if (found != null) return found;
 			foreach (Transform child in transform.children) {
-				found = child.gameObject.GetComponentInChildren<T>(includeInactive);
+				found = child.gameObject.GetComponentInChildren<T>();
 				if (found != null) return found;
 			}
 			return default(T);
 		}
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) {
+		public T[] GetComponentsInChildren<T>() {
 			List<T> list = new List<T>();
-			Collect(list, includeInactive);
+			Collect(list);
 			return list.ToArray();
 		}
-		void Collect<T>(List<T> list, bool includeInactive) {
-			if (!includeInactive && !activeInHierarchy) return;
+		void Collect<T>(List<T> list) {
+			if (!activeInHierarchy) return;
 			list.AddRange(GetComponents<T>());
-			foreach (Transform child in transform.children) child.gameObject.Collect(list, includeInactive);
+			foreach (Transform child in transform.children) child.gameObject.Collect(list);
 		}
 		public T GetComponentInParent<T>() {
 			for (Transform t = transform; t != null; t = t.parentValue) {

@@ -26,14 +26,12 @@ namespace UnityEngine {
 			return ReferenceEquals(x, y);
 		}
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object other) {
 			if (other == null) return this == null;
 			Object o = other as Object;
 			return (object)o != null && this == o;
 		}
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static void Destroy(Object obj) {
 			if (obj == null) return;
@@ -62,13 +60,15 @@ namespace UnityEngine {
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
 			if (source == null) return (T)((Object)original).MemberwiseClone();
-			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject clone = CloneTree(source, map);
 			clone.name = source.name + "(Clone)";
-			Transform st = source.transform, ct = clone.transform;
-			ct.localPosition = st.position;
-			ct.localRotation = st.rotation;
-			ct.localScale = st.lossyScale;
+			if (parent == null || worldPositionStays) {   // else the original's local values, under the new parent
+				Transform st = source.transform, ct = clone.transform;
+				ct.localPosition = st.position;
+				ct.localRotation = st.rotation;
+				ct.localScale = st.lossyScale;
+			}
 			foreach (KeyValuePair<Object, Object> pair in map)
 				if (pair.Key is Component from) CopyFields(from, (Component)pair.Value, map);
 			if (parent != null) clone.transform.SetParentSilently(parent, worldPositionStays);

@@ -16,7 +16,7 @@ namespace UnityEngine {
 			get { return parentValue; }
 			set { SetParent(value, true); }
 		}
-		public Transform root {
+		internal Transform root {
 			get {
 				Transform t = this;
 				while (t.parentValue != null) t = t.parentValue;
@@ -73,20 +73,16 @@ namespace UnityEngine {
 			get { return parentValue == null ? localPosition : parentValue.TransformPoint(localPosition); }
 			set { localPosition = parentValue == null ? value : parentValue.InverseTransformPoint(value); }
 		}
-		public Quaternion rotation {
+		internal Quaternion rotation {
 			get { return parentValue == null ? localRotation : parentValue.rotation * localRotation; }
 			set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
 		}
-		public Vector3 lossyScale {
+		internal Vector3 lossyScale {
 			get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); }
 		}
 		public Vector3 localEulerAngles {
 			get { return localRotation.eulerAngles; }
 			set { localRotation = Quaternion.Euler(value); }
-		}
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 TransformPoint(Vector3 p) {
