@@ -101,9 +101,9 @@ namespace UnityEngine {
 			return go;
 		}
 
-		// shallow copy of the component's own fields (the engine's bookkeeping, [NonSerialized] fields and
-		// delegates excepted); arrays and lists are copied, and references to objects of the cloned
-		// hierarchy point at their clones
+		// copy of the component's own fields (the engine's bookkeeping, [NonSerialized] fields and
+		// delegates excepted); arrays, lists and [Serializable] class instances are copied, and references
+		// to objects of the cloned hierarchy point at their clones
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map) {
 			for (Type type = from.GetType(); type != null && type != typeof(Transform) && type != typeof(MonoBehaviour)
 					&& type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType) {
@@ -127,6 +127,16 @@ namespace UnityEngine {
 			if (value is IList list && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)) {
 				IList copy = (IList)Activator.CreateInstance(value.GetType());
 				foreach (object item in list) copy.Add(Remap(item, map));
+				return copy;
+			}
+			// an instance of a [Serializable] class of the game or a plug-in is copied as its fields
+			if (value != null && value.GetType().IsClass && value.GetType().IsDefined(typeof(SerializableAttribute), false)
+					&& value.GetType().Assembly != typeof(object).Assembly) {
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
+				for (Type type = value.GetType(); type != null && type != typeof(object); type = type.BaseType)
+					foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+							f.SetValue(copy, Remap(f.GetValue(value), map));
 				return copy;
 			}
 			return value;
