@@ -48,9 +48,29 @@ namespace UnityEngine {
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				if (GetComponent(r.type) == null) AddComponent(r.type);
 			Component c = (Component)Activator.CreateInstance(type, true);
+			InitSerializedFields(c);
 			Attach(c);
 			if (c is MonoBehaviour mb && activeInHierarchy) Engine.Wake(mb);
 			return c;
+		}
+
+		// as Unity's serializer does for a new component: serialized arrays and lists are empty, not null,
+		// and serialized fields of [Serializable] classes hold an instance
+		static void InitSerializedFields(object c) {
+			for (Type t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+						| System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)) {
+					if (f.GetValue(c) != null || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false))
+						continue;
+					Type ft = f.FieldType;
+					if (ft.IsArray && ft.GetArrayRank() == 1)
+						f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+						f.SetValue(c, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !ft.IsAbstract && ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly != typeof(object).Assembly
+							&& ft.GetConstructor(Type.EmptyTypes) != null)
+						f.SetValue(c, Activator.CreateInstance(ft));
+				}
 		}
 
 		public T GetComponent<T>() {
