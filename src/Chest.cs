@@ -84,11 +84,11 @@ public class Chest : Item {
 	/// </summary>
 	public override bool ApplyItem() {
 		if(base.ApplyItem()) {
-			if(mode == ItemMode.None || mode == ItemMode.Event) {
+			if(mode == ItemMode.Shop || mode == ItemMode.Event) {
 				for(int i = 0; i < currCount; i++) {
 					Chest chest = CreateNewChest();
 					if(ItemManager.instance.chestGoToMail) {
-						if(mode == ItemMode.None) {
+						if(mode == ItemMode.Shop) {
 							ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("PurchasedInShop"), chest));
 						} else if(mode == ItemMode.Event) {
 							ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), chest));

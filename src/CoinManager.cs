@@ -17,6 +17,9 @@ public class CoinManager : MonoBehaviour {
 
 	public void InitBoards() {
 		boards = DataManager.instance.GetBoardsAll();
+		// Their decks are read with them, as the deck's JSON (PvP, raid) takes a board's unitDeck.
+		for (int i = 0; i < boards.Count; i++)
+			boards[i].InitDeck();
 	}
 
 	public List<Board> GetBoardsAll() {

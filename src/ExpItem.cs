@@ -7,6 +7,7 @@ using UnityEngine;
 public class ExpItem : Item {
 
 	public ExpItem( int exp ) {
+		itemNo = "UserExp";
 		this.currCount = exp;
 	}
 

@@ -257,6 +257,9 @@ public class GAMEManager : MonoBehaviour {
 
 	private void OnUserAdded() {
 		dataMgr.SetUserInfo(user);
+		// The PvP info is kept under the user's id, which the user has only now.
+		pvpMgr.isInit = false;
+		pvpMgr.InitPvPInfo();
 		Debug.Log("[GAMEManager] registered as user " + user.userId);
 		LoadServerUser();
 	}

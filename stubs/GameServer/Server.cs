@@ -88,6 +88,8 @@ namespace GameServer
 
 		public string url { get; private set; }
 		public ServerState state { get; private set; }
+		/// <summary>How far the server's clock is from the machine's (a server whose time is off the device's).</summary>
+		public TimeSpan clockOffset { get; set; }
 
 		public Server(string dataDir, string version = "1.50")
 		{
@@ -115,7 +117,7 @@ namespace GameServer
 				while (true) {
 					HttpListenerContext ctx;
 					try { ctx = listener.GetContext(); } catch { return; }
-					Serve(ctx);
+					try { Serve(ctx); } catch (ObjectDisposedException) { return; }   // stopped while answering
 				}
 			});
 			loop.IsBackground = true;
@@ -255,7 +257,7 @@ namespace GameServer
 		string Handle(string service, string arg, Dictionary<string, string> f)
 		{
 			Roll();
-			string now = Time(DateTime.UtcNow);
+			string now = Time(DateTime.UtcNow + clockOffset);
 			var user = Find(arg != "" ? arg : Get(f, "internaluserid"));
 			switch (service) {
 			case "addUser": {

@@ -1,0 +1,193 @@
+// A battle scene ("Stage", "Piggy", "Weekly", "PVPStage", "RaidStage", "TutorialStage", the simulator's)
+// as its scene asset would hold it: the stage manager with the scene's UnitManager, EffectManager,
+// EnemyController, MagicManager and InputEventHandler, the StageUIManager with its widgets and
+// panels, the battle map, and blank prefabs in the GAMEManager's ObjectManager. The scene assets and
+// prefabs are not written, so each widget is a blank object (LobbyLayout.Fill).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+internal static class StageScene {
+	static GameObject prefabs;
+
+	/// <summary>
+	/// Lays out the scene that the game just loaded around its stage manager T (setup sets the
+	/// manager's own inspector fields), wakes it and runs one frame, so the stage starts as in
+	/// Unity: InitStage, then the ready sequence.
+	/// </summary>
+	public static T Open<T>(Action<T> setup = null) where T : StageManager {
+		EngineHost.Step();
+		GameObject root = new GameObject(SceneManager.GetActiveScene().name);
+		root.SetActive(false);
+		T stage = root.AddComponent<T>();
+		stage.unitMgr = root.AddComponent<UnitManager>();
+		stage.unitMgr.unitPanels = Panels(root.transform, 3);
+		stage.unitMgr.groundPanel = Panels(root.transform, 1)[0];
+		stage.effectMgr = root.AddComponent<EffectManager>();
+		stage.effectMgr.effectPanels = Panels(root.transform, 3);
+		stage.effectMgr.groundPanel = stage.unitMgr.groundPanel;
+		stage.effectMgr.coinEffectPanels = Panels(root.transform, 3);
+		stage.enemyCtrlr = stage is StageSimulationManager ? root.AddComponent<BoardEnemyController>() : root.AddComponent<EnemyController>();
+		stage.enemyCtrlr.isLoop = stage is StagePiggyManager;
+		stage.magicMgr = root.AddComponent<MagicManager>();
+		stage.inputHandler = root.AddComponent<InputEventHandler>();
+		LobbyLayout.Fill(stage);
+		Still(root);
+		if (setup != null)
+			setup(stage);
+		Prefabs(stage.currStage.bgObjectName);
+
+		UIBattleMap map = new GameObject("BattleMap").AddComponent<UIBattleMap>();
+		map.gameObject.AddComponent<TweenPosition>().enabled = false;
+		map.mapCamera = LobbyLayout.Child<Camera>(map.transform);
+		map.mapEnableImg = LobbyLayout.Child<UISprite>(map.transform).gameObject;
+		LobbyLayout.Fill(map);
+
+		GameObject uiObject = new GameObject("StageUI");
+		uiObject.SetActive(false);
+		StageUIManager ui = uiObject.AddComponent<StageUIManager>();
+		ui.uiRoot = LobbyLayout.Child<UIRoot>(uiObject.transform);
+		new GameObject("ScreenBackground").AddComponent<UISprite>().transform.SetParent(ui.uiRoot.transform, false);
+		Transform start = new GameObject("Start").transform;
+		start.SetParent(uiObject.transform, false);
+		ui.startLabel = Tweened(start);
+		ui.startRegionLabel = Tweened(start);
+		ui.finishPanel = LobbyLayout.Screen<UIFinishStage>(uiObject.transform);
+		ui.finishPanel.finishTitle = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+			ui.finishPanel.finishTitle[i] = new GameObject("Title");
+		ui.finishPanel.rewardGrid = LobbyLayout.Grid(ui.finishPanel.transform);
+		ui.finishPanel.prefRewardItem = Prefab<UIWidget>("RewardItem").gameObject;
+		ui.finishPanel.boardExp = LobbyLayout.Child<UIExpBar>(ui.finishPanel.transform);
+		ui.settingPanel = LobbyLayout.Screen<UISetting>(uiObject.transform);
+		ui.leftHealthBar = Gauge(LobbyLayout.Child<UIHealthBar>(uiObject.transform));
+		ui.rightHealthBar = Gauge(LobbyLayout.Child<UIHealthBar>(uiObject.transform));
+		LobbyLayout.Fill(ui);
+		ui.prefMsgPopup = ui.prefOKPopup = ui.prefAlert = Prefab<UIMessagePopup>("Popup").gameObject;
+		ui.prefUnitLevelList = Prefab<UIUnitLevelView>("UnitLevelList", v => {
+			v.grid = LobbyLayout.Child<UIGrid>(v.transform);
+			v.prefUnitLevel = Prefab<UISprite>("UnitLevel", s => LobbyLayout.Child<UILabel>(s.transform)).gameObject;
+		}).gameObject;
+		ui.prefBossAlert = ui.prefTimeAlert = ui.prefMagicAlert = ui.prefMessageAlert = null;
+		ui.endingPrefab = ui.prefFinalEnding = null;
+		Still(uiObject);
+		uiObject.SetActive(true);
+		root.SetActive(true);
+		EngineHost.Step();
+		return stage;
+	}
+
+	/// <summary>
+	/// The scene's tweens wait for the code to play them.
+	/// </summary>
+	static void Still(GameObject go) {
+		foreach (UITweener tween in go.GetComponents<UITweener>())
+			tween.enabled = false;
+		for (int i = 0; i < go.transform.childCount; i++)
+			Still(go.transform.GetChild(i).gameObject);
+	}
+
+	static Transform[] Panels(Transform parent, int count) {
+		Transform[] panels = new Transform[count];
+		for (int i = 0; i < count; i++)
+			panels[i] = LobbyLayout.Child<UIPanel>(parent).transform;
+		return panels;
+	}
+
+	/// <summary>
+	/// A gauge whose progress bar has its own widgets.
+	/// </summary>
+	static T Gauge<T>(T gauge) where T : UIGaugeBar {
+		LobbyLayout.Fill(gauge.bar);
+		return gauge;
+	}
+
+	static UILabel Tweened(Transform parent) {
+		UILabel label = LobbyLayout.Child<UILabel>(parent);
+		label.gameObject.AddComponent<TweenPosition>();
+		label.gameObject.AddComponent<TweenAlpha>();
+		return label;
+	}
+
+	/// <summary>
+	/// A prefab with its widgets, kept across scene loads as prefab assets are; its copies are live.
+	/// </summary>
+	public static T Prefab<T>(string name, Action<T> setup = null) where T : Component {
+		if (prefabs == null) {
+			prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(prefabs);
+		}
+		T prefab = LobbyLayout.Child<T>(prefabs.transform);
+		prefab.name = name;
+		if (setup != null)
+			setup(prefab);
+		return prefab;
+	}
+
+	/// <summary>
+	/// The GAMEManager prefab's ObjectManager arrays a battle reads: the stage background, the board,
+	/// unit coins by rank, the portal and bosses, items and the mission.
+	/// </summary>
+	static void Prefabs(string background) {
+		ObjectManager objects = ObjectManager.instance;
+		objects.prefBackgrounds = new[] { Prefab<UISprite>(background, s => s.gameObject.AddComponent<TweenAlpha>()).gameObject };
+		objects.prefBoards = new[] { Board("Board00").gameObject };
+		objects.prefUnitCoins = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+			objects.prefUnitCoins[i] = (i < 3 ? Coin<UIUnitCoin>() : Coin<UILegendCoin>()).gameObject;
+		List<GameObject> units = new List<GameObject>();
+		foreach (string unit in new[] { "Unit000", "Unit301", "Unit302", "Unit900" })
+			units.Add(Unit<UIBossUnit>(unit));
+		foreach (string unit in new[] { "Unit201", "Unit202", "Unit203" })
+			units.Add(Unit<UIUnit>(unit));
+		objects.prefUnits = units.ToArray();
+		objects.prefMissions = new[] { Prefab<UISummonMission>("SummonMission", m => {
+			m.gameObject.AddComponent<TweenPosition>();
+			Transform requirement = m.transform.Find("prefReqUnit");
+			requirement.gameObject.AddComponent<UISprite>();
+			LobbyLayout.Child<UISprite>(requirement).name = "UnitFace";
+			LobbyLayout.Child<UISprite>(requirement).name = "Border";
+		}).gameObject };
+		List<GameObject> items = new List<GameObject>();
+		foreach (string item in new List<string>(Enum.GetNames(typeof(ItemType))) { "UserExp", "BlueGem", "PinkGem" })
+			items.Add(Prefab<UIItem>(item).gameObject);
+		foreach (string chest in new[] { "FreeChest", "OldChest", "SolidChest", "ShowyChest", "ShineChest" })
+			items.Add(Prefab<UIChest>(chest, c => typeof(UIChest).GetField("typeSpriteName", BindingFlags.Instance | BindingFlags.NonPublic)
+				.SetValue(c, new string[5])).gameObject);
+		objects.prefItems = items.ToArray();
+		List<GameObject> others = new List<GameObject>();
+		foreach (string bar in new[] { "LifeBar", "LegendLifeBar", "EnemyLifeBar", "EnemyBossLifeBar", "PVPLifeBar", "PVPLegendLifeBar" })
+			others.Add(Gauge(Prefab<UIHealthBar>(bar)).gameObject);
+		objects.prefOthers = others.ToArray();
+		objects.prefEffects = objects.prefConditions = objects.prefMagics = objects.prefProjectiles = new GameObject[0];
+	}
+
+	static T Coin<T>() where T : UIUnitCoin {
+		return Prefab<T>("UnitCoin", c => {
+			c.headSide = LobbyLayout.Child<UICoinSide>(c.transform);
+			c.tailSide = LobbyLayout.Child<UICoinSide>(c.transform);
+		});
+	}
+
+	static GameObject Unit<T>(string name) where T : UIUnit {
+		return Prefab<T>(name, u => LobbyLayout.Child<Animator>(u.transform).gameObject.AddComponent<MeshRenderer>()).gameObject;
+	}
+
+	static UIBoard Board(string name) {
+		return Prefab<UIBoard>(name, b => {
+			b.manaBar = Gauge(LobbyLayout.Child<UIGaugeBar>(b.transform));
+			b.unitSlots = new UICoinSlot[global::Board.maxUnitCoinCount];
+			for (int i = 0; i < b.unitSlots.Length; i++)
+				b.unitSlots[i] = LobbyLayout.Child<UIUnitCoinSlot>(b.transform);
+			b.legendSlot = LobbyLayout.Child<UIUnitCoinSlot>(b.transform);
+			b.magicSlots = new UICoinSlot[2];
+			for (int i = 0; i < b.magicSlots.Length; i++)
+				b.magicSlots[i] = LobbyLayout.Child<UICoinSlot>(b.transform);
+			b.bug = LobbyLayout.Child<UIBugAction>(b.transform);
+			b.legendGaugeLight = LobbyLayout.Child<UISprite>(b.transform).gameObject.AddComponent<TweenAlpha>();
+		});
+	}
+}
