@@ -127,6 +127,7 @@ public class UITable : UIWidgetContainer {
 /// Scrolls its content (the widgets under it) inside its panel's clip rect by moving the panel and
 /// moving the clip offset back, so the clip rect stays where it is on screen.
 /// </summary>
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour {
 	public enum Movement {
 		Horizontal,

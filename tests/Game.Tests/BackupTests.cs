@@ -52,7 +52,6 @@ public class BackupTests {
 		return game;
 	}
 
-
 	static string StoredUserId() {
 		return DataManager.instance.GetUserInfo().userId;
 	}
