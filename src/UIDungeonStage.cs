@@ -95,7 +95,7 @@ public class UIDungeonStage : MonoBehaviour {
     public void StartDungeonByGem() {
         // The balance is checked again because it may have changed since the popup. initCount
         // rises only after a successful charge, which raises the next price.
-        if (Money.pinkGem.value >= gemInitCost && Money.pinkGem.Use("WeeklyInit", gemInitCost) > 0) { 
+        if (Money.pinkGem.value >= gemInitCost && Money.pinkGem.Use("WeeklyInit", gemInitCost) >= 0) { 
             stage.region.initCount++;
             MainUIManager.realInstance.OnStartWeekly(stage);
         }

@@ -153,7 +153,7 @@ public class UIPiggyInfo : UIBase {
     /// initCount is incremented only after a successful charge.
     /// </summary>
     public void StartPiggyByGem() {
-        if (Money.pinkGem.Use("PiggyInit", gemInitCost) > 0) {
+        if (Money.pinkGem.Use("PiggyInit", gemInitCost) >= 0) {
             piggy.initCount++;
             MainUIManager.realInstance.OnStartPiggy(currStage);
         }

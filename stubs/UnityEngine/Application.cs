@@ -72,10 +72,12 @@ namespace UnityEngine {
 		public TouchPhase phase { get; }
 	}
 
+	// no device here: a key is down only in the frame after EngineHost.PressKey
 	public static class Input {
-		public static bool anyKeyDown { get { return false; } }
+		internal static KeyCode? pressed, down;
+		public static bool anyKeyDown { get { return down != null; } }
 		public static int touchCount { get { return 0; } }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return down == key; }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 	}
 }

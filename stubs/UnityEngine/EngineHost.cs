@@ -23,6 +23,9 @@ namespace UnityEngine {
 		// one frame of that much (unscaled) time; Time.deltaTime is it times Time.timeScale
 		public static void Step(float seconds = 1f / 30f) { Engine.Frame(seconds); }
 
+		// the key is down in the next frame
+		public static void PressKey(KeyCode key) { Input.pressed = key; }
+
 		public static void Run(float seconds, float frame = 1f / 30f) {
 			float end = Time.unscaledTime + seconds - frame * 0.001f;
 			while (Time.unscaledTime < end) {
@@ -72,6 +75,8 @@ namespace UnityEngine {
 
 		internal static void Frame(float seconds) {
 			Time.Advance(seconds);
+			Input.down = Input.pressed;
+			Input.pressed = null;
 			WWW.Observe();
 			Rigidbody2D.StepAll(Time.deltaTime);
 			MonoBehaviour[] list = behaviours.ToArray();

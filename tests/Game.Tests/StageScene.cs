@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Mono.Data.Sqlite;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -29,15 +30,16 @@ internal static class StageScene {
 		stage.effectMgr.effectPanels = Panels(root.transform, 3);
 		stage.effectMgr.groundPanel = stage.unitMgr.groundPanel;
 		stage.effectMgr.coinEffectPanels = Panels(root.transform, 3);
+		stage.effectMgr.prefThrower = stage.effectMgr.prefRareThrower = Prefab<UIParabolaMove>("Thrower").gameObject;
 		stage.enemyCtrlr = stage is StageSimulationManager ? root.AddComponent<BoardEnemyController>() : root.AddComponent<EnemyController>();
 		stage.enemyCtrlr.isLoop = stage is StagePiggyManager;
 		stage.magicMgr = root.AddComponent<MagicManager>();
 		stage.inputHandler = root.AddComponent<InputEventHandler>();
 		LobbyLayout.Fill(stage);
 		Still(root);
+		Prefabs();
 		if (setup != null)
 			setup(stage);
-		Prefabs(stage.currStage.bgObjectName);
 
 		UIBattleMap map = new GameObject("BattleMap").AddComponent<UIBattleMap>();
 		map.gameObject.AddComponent<TweenPosition>().enabled = false;
@@ -55,23 +57,18 @@ internal static class StageScene {
 		ui.startLabel = Tweened(start);
 		ui.startRegionLabel = Tweened(start);
 		ui.finishPanel = LobbyLayout.Screen<UIFinishStage>(uiObject.transform);
-		ui.finishPanel.finishTitle = new GameObject[3];
-		for (int i = 0; i < 3; i++)
-			ui.finishPanel.finishTitle[i] = new GameObject("Title");
-		ui.finishPanel.rewardGrid = LobbyLayout.Grid(ui.finishPanel.transform);
-		ui.finishPanel.prefRewardItem = Prefab<UIWidget>("RewardItem").gameObject;
 		ui.finishPanel.boardExp = LobbyLayout.Child<UIExpBar>(ui.finishPanel.transform);
 		ui.settingPanel = LobbyLayout.Screen<UISetting>(uiObject.transform);
 		ui.leftHealthBar = Gauge(LobbyLayout.Child<UIHealthBar>(uiObject.transform));
 		ui.rightHealthBar = Gauge(LobbyLayout.Child<UIHealthBar>(uiObject.transform));
 		LobbyLayout.Fill(ui);
-		ui.prefMsgPopup = ui.prefOKPopup = ui.prefAlert = Prefab<UIMessagePopup>("Popup").gameObject;
+		ui.currBackground = null;
+		ui.prefMsgPopup = ui.prefOKPopup = ui.prefAlert = Prefab<UIMessagePopup>("Popup", p => p.uiLevel = 5).gameObject;
 		ui.prefUnitLevelList = Prefab<UIUnitLevelView>("UnitLevelList", v => {
 			v.grid = LobbyLayout.Child<UIGrid>(v.transform);
 			v.prefUnitLevel = Prefab<UISprite>("UnitLevel", s => LobbyLayout.Child<UILabel>(s.transform)).gameObject;
 		}).gameObject;
 		ui.prefBossAlert = ui.prefTimeAlert = ui.prefMagicAlert = ui.prefMessageAlert = null;
-		ui.endingPrefab = ui.prefFinalEnding = null;
 		Still(uiObject);
 		uiObject.SetActive(true);
 		root.SetActive(true);
@@ -131,19 +128,23 @@ internal static class StageScene {
 	/// The GAMEManager prefab's ObjectManager arrays a battle reads: the stage background, the board,
 	/// unit coins by rank, the portal and bosses, items and the mission.
 	/// </summary>
-	static void Prefabs(string background) {
+	static void Prefabs() {
 		ObjectManager objects = ObjectManager.instance;
-		objects.prefBackgrounds = new[] { Prefab<UISprite>(background, s => s.gameObject.AddComponent<TweenAlpha>()).gameObject };
+		List<GameObject> backgrounds = new List<GameObject>();
+		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select distinct BGObjectId from TB_Local_StageList;");
+		while (reader.Read())
+			backgrounds.Add(Prefab<UISprite>(reader.GetValue(0).ToString(), s => s.gameObject.AddComponent<TweenAlpha>()).gameObject);
+		DbAccess.instance.CloseSqlConnection(false);
+		objects.prefBackgrounds = backgrounds.ToArray();
 		objects.prefBoards = new[] { Board("Board00").gameObject };
 		objects.prefUnitCoins = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 			objects.prefUnitCoins[i] = (i < 3 ? Coin<UIUnitCoin>() : Coin<UILegendCoin>()).gameObject;
-		List<GameObject> units = new List<GameObject>();
+		objects.prefUnits = new GameObject[0];
 		foreach (string unit in new[] { "Unit000", "Unit301", "Unit302", "Unit900" })
-			units.Add(Unit<UIBossUnit>(unit));
+			UnitPrefab<UIBossUnit>(unit);
 		foreach (string unit in new[] { "Unit201", "Unit202", "Unit203" })
-			units.Add(Unit<UIUnit>(unit));
-		objects.prefUnits = units.ToArray();
+			UnitPrefab<UIUnit>(unit);
 		objects.prefMissions = new[] { Prefab<UISummonMission>("SummonMission", m => {
 			m.gameObject.AddComponent<TweenPosition>();
 			Transform requirement = m.transform.Find("prefReqUnit");
@@ -172,8 +173,17 @@ internal static class StageScene {
 		});
 	}
 
-	static GameObject Unit<T>(string name) where T : UIUnit {
-		return Prefab<T>(name, u => LobbyLayout.Child<Animator>(u.transform).gameObject.AddComponent<MeshRenderer>()).gameObject;
+	/// <summary>
+	/// The unit prefab of that object id, with its animated body (a mode's own kind of unit
+	/// replaces the default one).
+	/// </summary>
+	public static T UnitPrefab<T>(string name) where T : UIUnit {
+		T unit = Prefab<T>(name, u => LobbyLayout.Child<Animator>(u.transform).gameObject.AddComponent<MeshRenderer>());
+		List<GameObject> units = new List<GameObject>(ObjectManager.instance.prefUnits);
+		units.RemoveAll(u => u.name == name);
+		units.Add(unit.gameObject);
+		ObjectManager.instance.prefUnits = units.ToArray();
+		return unit;
 	}
 
 	static UIBoard Board(string name) {
@@ -189,5 +199,31 @@ internal static class StageScene {
 			b.bug = LobbyLayout.Child<UIBugAction>(b.transform);
 			b.legendGaugeLight = LobbyLayout.Child<UISprite>(b.transform).gameObject.AddComponent<TweenAlpha>();
 		});
+	}
+
+	/// <summary>
+	/// A blow that takes the unit's whole life.
+	/// </summary>
+	public static void Kill(UIUnit unit) {
+		unit.SetDamage(null, unit.currLife, ElementType.None, 0f, false);
+	}
+
+	/// <summary>
+	/// The region's clear order as the database holds it.
+	/// </summary>
+	public static int ClearOrder(string regionNo) {
+		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select ClearStageOrder from TB_Local_RegionList where RegionNo = @0;", regionNo);
+		reader.Read();
+		int order = reader.GetInt32(0);
+		DbAccess.instance.CloseSqlConnection(false);
+		return order;
+	}
+
+	/// <summary>
+	/// The last message popup opened.
+	/// </summary>
+	public static UIMessagePopup LastPopup() {
+		Transform popups = UIManager.instance.popupPanel;
+		return popups.GetChild(popups.childCount - 1).GetComponent<UIMessagePopup>();
 	}
 }
