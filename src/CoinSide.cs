@@ -2,7 +2,7 @@
 /// One face of a coin: a unit or a magic.
 /// </summary>
 public interface CoinSide {
-	string no { get; set; }
+	string no { get; }
 	int level { get; set; }
-	ElementType type { get; set; }
+	ElementType type { get; }
 }

@@ -149,8 +149,6 @@ public class GAMEManager : MonoBehaviour {
 		if (!netMgr.receiveData.ContainsKey("error") && netMgr.receiveData.ContainsKey("version")) {
 			Debug.LogWarning("[GAMEManager] version " + serverVersion + " is required (this is " + Application.version + ")");
 			ShowIntro(IntroState.Stop);
-			if (MainUIManager.realInstance != null)
-				uiMgr.OpenOKPopup(locMgr.GetText("UpdateRequired"), GoToReviewLink);
 			return;
 		}
 		Debug.LogWarning("[GAMEManager] no game info (" + netMgr.errorMessage + "): going on offline");

@@ -2,8 +2,7 @@
 /// Where an item comes from, which decides how it is shown and applied.
 /// </summary>
 public enum ItemMode {
-	None = 0,
-	Default,
+	Default = 0,
 	Shop,
 	Mail,
 	Event

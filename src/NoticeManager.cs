@@ -27,12 +27,10 @@ public class NoticeManager : MonoBehaviour {
             if (!isInited) _enableChestNotice = (PlayerPrefs.GetInt("ChestNotice", 1) == 1) ? true : false;
 
             // Only a real change touches the schedule: turning on schedules every owned chest,
-            // turning off cancels everything. The flag is stored first, as AddChestNotices
-            // checks it.
-            bool changed = _enableChestNotice != value;
-            _enableChestNotice = value;
-            PlayerPrefs.SetInt("ChestNotice", _enableChestNotice ? 1 : 0);
-            if(changed) {
+            // turning off cancels everything.
+            if(_enableChestNotice != value) {
+                _enableChestNotice = value;
+                PlayerPrefs.SetInt("ChestNotice", _enableChestNotice ? 1 : 0);
                 if (value) AddChestNotices(ItemManager.instance.GetOwnedChests());
                 else RemoveNoticesAll();
             }

@@ -1,16 +1,11 @@
 // J28: backup from the settings and restore from the intro's restore popup, through GAMEManager
 // (setBackupUserInfo, getBackupUserInfo, setRestoreUserInfo).
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class BackupTests {
-	static string TempDir() {
-		return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-	}
-
 	// A played game backed up from the settings, then again from the backup popup; returns the
 	// restore number, the user's id and blue gems.
 	static string BackUp(string dir, out string userId, out long blue) {
@@ -52,13 +47,9 @@ public class BackupTests {
 		return game;
 	}
 
-	static string StoredUserId() {
-		return DataManager.instance.GetUserInfo().userId;
-	}
-
 	[Fact]
 	public void ABackupRestoredOnANewDeviceBringsTheUserBackOnce() {
-		string a = TempDir(), b = TempDir();
+		string a = GameHarness.TempDir(), b = GameHarness.TempDir();
 		try {
 			string userId;
 			long blue;
@@ -66,7 +57,7 @@ public class BackupTests {
 
 			UIRestoreUserPopup restore;
 			using (GameHarness game = NewDevice(a, b, out restore)) {
-				Assert.NotEqual(userId, StoredUserId());
+				Assert.NotEqual(userId, LaunchTests.StoredUserId());
 				restore.PasteCode();
 				restore.RestoreData();
 				Assert.True(EngineHost.RunUntil(() => !restore.isOpened, 60f));
@@ -100,30 +91,28 @@ public class BackupTests {
 
 	[Fact]
 	public void AWrongNumberOrABackupNewerThanTheDatabaseRestoresNothing() {
-		string a = TempDir(), b = TempDir();
+		string a = GameHarness.TempDir(), b = GameHarness.TempDir();
 		try {
-			string userId;
-			long blue;
-			string code = BackUp(a, out userId, out blue);
+			string code = BackUp(a, out _, out _);
 			UIRestoreUserPopup restore;
 			using (GameHarness game = NewDevice(a, b, out restore)) {
-			string deviceUser = StoredUserId();
+				string deviceUser = LaunchTests.StoredUserId();
 
-			restore.codeLabel.text = "WRONG123";
-			restore.RestoreData();
-			Assert.True(EngineHost.RunUntil(() => !restore.isOpened, 20f));
-			Assert.Equal(LocalizationManager.instance.GetText("ServerFailure"), LobbyLayout.LastMessage());
+				restore.codeLabel.text = "WRONG123";
+				restore.RestoreData();
+				Assert.True(EngineHost.RunUntil(() => !restore.isOpened, 20f));
+				Assert.Equal(LocalizationManager.instance.GetText("ServerFailure"), LobbyLayout.LastMessage());
 
-			// A backup from a later build's database is refused and stays open on the server.
-			GameServer.ServerState.Backup backup = game.server.state.backups.Single();
-			backup.backupdata = backup.backupdata.Replace("\"DBVersion\":\"" + GAMEManager.dbVersion + "\"", "\"DBVersion\":\"9.0\"");
-			MainUIManager.realInstance.OpenRestoreUserPopup(true);
-			restore.codeLabel.text = code;
-			restore.RestoreData();
-			Assert.True(EngineHost.RunUntil(() => !restore.isOpened, 20f));
-			Assert.Equal(LocalizationManager.instance.GetText("ServerFailure"), LobbyLayout.LastMessage());
-			Assert.Equal(deviceUser, StoredUserId());
-			Assert.Null(backup.restoredAt);
+				// A backup from a later build's database is refused and stays open on the server.
+				GameServer.ServerState.Backup backup = game.server.state.backups.Single();
+				backup.backupdata = backup.backupdata.Replace("\"DBVersion\":\"" + GAMEManager.dbVersion + "\"", "\"DBVersion\":\"9.0\"");
+				MainUIManager.realInstance.OpenRestoreUserPopup(true);
+				restore.codeLabel.text = code;
+				restore.RestoreData();
+				Assert.True(EngineHost.RunUntil(() => !restore.isOpened, 20f));
+				Assert.Equal(LocalizationManager.instance.GetText("ServerFailure"), LobbyLayout.LastMessage());
+				Assert.Equal(deviceUser, LaunchTests.StoredUserId());
+				Assert.Null(backup.restoredAt);
 			}
 		}
 		finally {

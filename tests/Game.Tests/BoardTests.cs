@@ -1,6 +1,5 @@
 // J06: boards in the lobby's board tab: parts combined into a board, a board equipped, boards
 // levelled up by the experience a stage gives.
-using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
@@ -41,13 +40,6 @@ public class BoardTests {
 		return ui;
 	}
 
-	internal static string Stored(string sql, string key) {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery(sql, key);
-		string value = reader.Read() ? reader.GetValue(0).ToString() : null;
-		DbAccess.instance.CloseSqlConnection(false);
-		return value;
-	}
-
 	static void GetParts(params string[] itemNos) {
 		foreach (string itemNo in itemNos)
 			Assert.True(Item.Create(itemNo, 1).ApplyItem());
@@ -69,13 +61,13 @@ public class BoardTests {
 			Assert.True(crystal.boardPartView.combineBtn.activeSelf);
 
 			crystal.boardPartView.CombineBoard();
-			Assert.Equal("Y", Stored("select Usable from TB_Local_BoardList where BoardNo = @0;", "Board01"));
+			Assert.Equal("Y", GameHarness.Stored("select Usable from TB_Local_BoardList where BoardNo = @0;", "Board01"));
 			view.RefreshBoardInfo(crystal.currBoard);
 			Assert.Equal(LocalizationManager.instance.GetText("Equip"), view.useLabel.text);
 
 			view.EquipBoard();
 			Assert.Equal("Board01", Board.currBoard.boardNo);
-			Assert.Equal("Board01", Stored("select BoardNo from TB_Local_UserInfo where UserId = @0;", User.instance.userId));
+			Assert.Equal("Board01", GameHarness.Stored("select BoardNo from TB_Local_UserInfo where UserId = @0;", User.instance.userId));
 			Assert.Equal(LocalizationManager.instance.GetText("Equipped"), view.useLabel.text);
 			Assert.Same(crystal, UIBoard.instance);
 		}
@@ -92,7 +84,7 @@ public class BoardTests {
 			Assert.False(parts.combineBtn.activeSelf);
 			parts.CombineBoard();
 			Assert.False(view.boards[2].currBoard.isUsable);
-			Assert.Equal("N", Stored("select Usable from TB_Local_BoardList where BoardNo = @0;", "Board02"));
+			Assert.Equal("N", GameHarness.Stored("select Usable from TB_Local_BoardList where BoardNo = @0;", "Board02"));
 
 			// The experience of a stage's end: one level at a time, the rest kept, the new level's
 			// stats loaded; the last level takes no more.
@@ -100,11 +92,11 @@ public class BoardTests {
 			Assert.Equal(2, board.AddExp(130));
 			Assert.Equal(30, board.currExp);
 			Assert.Equal(6, board.availableCoin);
-			Assert.Equal("2", Stored("select BoardLevel from TB_Local_BoardList where BoardNo = @0;", "Board00"));
+			Assert.Equal("2", GameHarness.Stored("select BoardLevel from TB_Local_BoardList where BoardNo = @0;", "Board00"));
 			Assert.Equal(3, board.AddExp(400));
 			Assert.Equal(3, board.AddExp(1000));
 			Assert.Equal(230, board.currExp);
-			Assert.Equal("230", Stored("select Experience from TB_Local_BoardList where BoardNo = @0;", "Board00"));
+			Assert.Equal("230", GameHarness.Stored("select Experience from TB_Local_BoardList where BoardNo = @0;", "Board00"));
 			view.SetStoneBoard();
 			Assert.Equal("Lv.3", view.boardLevel.text);
 		}

@@ -2,7 +2,6 @@
 // slots unlocked with gems, opened into coins, gems and user experience.
 using System.Collections.Generic;
 using System.Reflection;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
@@ -63,15 +62,7 @@ public class ChestTests {
 	/// Usable, ChestNo and GetTime of the slot's row.
 	/// </summary>
 	internal static string[] StoredSlot(string slotNo) {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select Usable, ChestNo, GetTime from TB_Local_ChestSlotList where SlotNo = @0;", slotNo);
-		reader.Read();
-		string[] row = { reader.GetValue(0).ToString(), reader.GetValue(1).ToString(), reader.GetValue(2).ToString() };
-		DbAccess.instance.CloseSqlConnection(false);
-		return row;
-	}
-
-	internal static void PressOK(MainUIManager ui) {
-		ui.popupPanel.GetChild(ui.popupPanel.childCount - 1).GetComponent<UIMessagePopup>().OnOK();
+		return GameHarness.StoredRow(3, "select Usable, ChestNo, GetTime from TB_Local_ChestSlotList where SlotNo = @0;", slotNo);
 	}
 
 	internal static int CoinsHad() {
@@ -96,7 +87,7 @@ public class ChestTests {
 			SlotView(ui, "Slot002").Select();
 			Assert.False(ui.chestOpenPanel.isOpened);
 			Assert.StartsWith("6", LobbyLayout.LastMessage());
-			PressOK(ui);
+			ServerScreens.PressOK();
 			Assert.Equal(pink - 6, User.instance.pinkGem.value);
 			Assert.True(EngineHost.RunUntil(() => ItemManager.instance.GetChestSlot("Slot002").isOpenable, 5f));
 
@@ -129,20 +120,20 @@ public class ChestTests {
 
 			SlotView(ui, "Slot004").Select();
 			Assert.StartsWith("500", LobbyLayout.LastMessage());
-			PressOK(ui);
+			ServerScreens.PressOK();
 			Assert.Equal(LocalizationManager.instance.GetText("BlueGemShortage"), LobbyLayout.LastMessage());
 			Assert.Equal(400, User.instance.blueGem.value);
 			Assert.Equal("N", StoredSlot("Slot004")[0]);
 
 			SlotView(ui, "Slot002").Select();
-			PressOK(ui);
+			ServerScreens.PressOK();
 			Assert.Equal(LocalizationManager.instance.GetText("PinkGemShortage"), LobbyLayout.LastMessage());
 			Assert.Equal(1, User.instance.pinkGem.value);
 			Assert.False(ItemManager.instance.GetChestSlot("Slot002").isOpenable);
 
 			User.instance.blueGem.value = 600;
 			SlotView(ui, "Slot004").Select();
-			PressOK(ui);
+			ServerScreens.PressOK();
 			Assert.Equal(100, User.instance.blueGem.value);
 			Assert.Equal("Y", StoredSlot("Slot004")[0]);
 			Assert.True(ItemManager.instance.GetChestSlot("Slot004").isUsable);

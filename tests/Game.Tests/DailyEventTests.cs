@@ -46,7 +46,7 @@ public class DailyEventTests {
 
 	[Fact]
 	public void TheNextDayGivesTheNextRewardAndAMissedDayStartsTheWeekOver() {
-		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		string dir = GameHarness.TempDir();
 		try {
 			using (GameHarness game = GameHarness.Launch(true, dir)) {
 				LobbyLayout.Open(true).OpenDailyEventPopup();

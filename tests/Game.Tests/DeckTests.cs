@@ -24,7 +24,7 @@ public class DeckTests {
 		string[] deck = new string[Board.maxTotalUnitCoinCount];
 		string[] columns = { "UnitCoin1", "UnitCoin2", "UnitCoin3", "UnitCoin4", "LegendCoin" };
 		for (int i = 0; i < deck.Length; i++)
-			deck[i] = BoardTests.Stored("select " + columns[i] + " from TB_Local_DeckInfo where DeckNo = @0;", boardNo);
+			deck[i] = GameHarness.Stored("select " + columns[i] + " from TB_Local_DeckInfo where DeckNo = @0;", boardNo);
 		return deck;
 	}
 

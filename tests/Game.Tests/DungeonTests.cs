@@ -34,12 +34,6 @@ public class DungeonTests {
 		return stage;
 	}
 
-	static UIUnit Boss(Team team) {
-		UIUnit boss = null;
-		Assert.True(EngineHost.RunUntil(() => (boss = UnitManager.instance.GetBossUnit(team)) != null && boss.isTargettable, 40f));
-		return boss;
-	}
-
 	static long Count(ItemType type, string key) {
 		Item item = ItemManager.instance.GetItem(type, key);
 		return item == null ? 0 : item.currCount;
@@ -118,7 +112,7 @@ public class DungeonTests {
 			Assert.Equal("Stage1101", GAMEManager.instance.currDungeon.stageNo);
 			Assert.Equal("WeekBackground", SoundManager.instance.currBGSound);
 			long elements = Count(ItemType.Element, "Fire");
-			StageScene.Kill(Boss(Team.Enemy));
+			StageScene.Kill(StageScene.Boss(Team.Enemy));
 			Assert.True(EngineHost.RunUntil(() => stage.currState == StageState.Success, 5f));
 			Assert.All(stage.rewardList, item => Assert.True(item.isApplied));
 			long won = stage.rewardList.Where(item => item.itemNo == "Item0201").Sum(item => (long)item.currCount);
@@ -149,9 +143,7 @@ public class DungeonTests {
 	static StageSimulationManager StartPvP(GameHarness game, out GameServer.ServerState.PvpMatch match) {
 		LobbyLayout.Open();
 		PvPInfo info = PvPManager.instance.GetPvPInfo();
-		bool done = false;
-		NetworkManager.instance.UpdateMyDeck(() => NetworkManager.instance.MatchDeck(info, () => done = true));
-		Assert.True(EngineHost.RunUntil(() => done, 20f));
+		ServerScreens.WaitReply(done => NetworkManager.instance.UpdateMyDeck(() => NetworkManager.instance.MatchDeck(info, done)));
 		PvPManager.instance.StartCurrentPvP();
 		Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "PVPStage", 20f));
 		match = game.server.state.pvpMatches.Single();
@@ -176,7 +168,7 @@ public class DungeonTests {
 			Assert.True(EngineHost.RunUntil(() => UIBoard.instance.disableManaGen, 40f));
 			Assert.True(BoardEnemyController.bInstance.enemyBoard.disableManaGen);
 
-			StageScene.Kill(Boss(Team.Enemy));
+			StageScene.Kill(StageScene.Boss(Team.Enemy));
 			Assert.True(EngineHost.RunUntil(() => StageUIManager.realInstance.finishPanel.isOpened, 20f));
 			Assert.Equal(StageState.Success, stage.currState);
 			Assert.Equal("W", match.result);
@@ -217,7 +209,7 @@ public class DungeonTests {
 			Assert.True(EngineHost.RunUntil(() => Time.timeScale == 1f, 5f));
 
 			// The boss's damage is the score; giving up ends the raid as done, and the score is sent.
-			Boss(Team.Enemy).SetDamage(null, 500, ElementType.None, 0f, false);
+			StageScene.Boss(Team.Enemy).SetDamage(null, 500, ElementType.None, 0f, false);
 			Assert.Equal(500, User.instance.raidLastScore);
 			Assert.Equal("500", stage.scoreLabel.text);
 			stage.GiveUpStage();

@@ -5,10 +5,6 @@ using UnityEngine;
 using Xunit;
 
 public class ForgeTests {
-	static int StoredCount(string itemNo) {
-		return DataManager.instance.GetStoredItemsAll().Find(i => i.itemNo == itemNo).currCount;
-	}
-
 	static int BronzeCoins() {
 		int count = 0;
 		foreach (Coin coin in DataManager.instance.GetCoinAll())
@@ -29,14 +25,14 @@ public class ForgeTests {
 			MainUIManager ui = LobbyLayout.Open();
 			UIAssembleForge forge = OpenForge(ui);
 			Assert.Equal("Method0001", forge.currMethod.methodNo);
-			int parts = StoredCount("Item0101"), coins = BronzeCoins();
+			int parts = GameHarness.StoredCount("Item0101"), coins = BronzeCoins();
 
 			forge.AddCount();
 			forge.AddCount();
 			forge.Assemble();
 			EngineHost.Run(2f);
 			forge.ShowResult();
-			Assert.Equal(parts - 3, StoredCount("Item0101"));
+			Assert.Equal(parts - 3, GameHarness.StoredCount("Item0101"));
 			Assert.Equal(coins + 3, BronzeCoins());
 			Assert.True(forge.resultPanel.isOpened);
 			Assert.False(forge.blockLayer.activeSelf);
@@ -50,7 +46,7 @@ public class ForgeTests {
 			UIAssembleForge forge = OpenForge(ui);
 			for (int i = 0; i < 12; i++)
 				forge.AddCount();
-			Assert.Equal(StoredCount("Item0101"), forge.inputView.item.currCount);
+			Assert.Equal(GameHarness.StoredCount("Item0101"), forge.inputView.item.currCount);
 
 			forge.methodGrid.GetComponentsInChildren<UIMethod>()[1].Select();
 			Assert.Equal("Method0002", forge.currMethod.methodNo);
@@ -59,7 +55,7 @@ public class ForgeTests {
 			Assert.Equal("Don't selected the input.", LobbyLayout.LastMessage());
 
 			ItemManager.instance.AddItem(Item.Create("Item0102", 1));
-			ItemManager.instance.UseItem(ItemType.Element, "Fire", StoredCount("Item0201"));
+			ItemManager.instance.UseItem(ItemType.Element, "Fire", GameHarness.StoredCount("Item0201"));
 			forge.methodGrid.GetComponentsInChildren<UIMethod>()[0].Select();
 			forge.methodGrid.GetComponentsInChildren<UIMethod>()[1].Select();
 			Assert.True(forge.inputView.isUsable);
@@ -67,7 +63,7 @@ public class ForgeTests {
 			forge.Assemble();
 			EngineHost.Run(2f);
 			Assert.Equal("Not enough the items.", LobbyLayout.LastMessage());
-			Assert.Equal(1, StoredCount("Item0102"));
+			Assert.Equal(1, GameHarness.StoredCount("Item0102"));
 		}
 	}
 }

@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using Mono.Data.Sqlite;
 using UnityEngine;
 
 public sealed class GameHarness : IDisposable {
@@ -24,7 +25,7 @@ public sealed class GameHarness : IDisposable {
 	internal static GameHarness Launch(bool withServer, string dataDir, string appVersion) {
 		GameHarness harness = new GameHarness();
 		harness.ownsDataDir = dataDir == null;
-		harness.dataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		harness.dataDir = dataDir ?? TempDir();
 		Directory.CreateDirectory(harness.dataDir);
 
 		// A new run of the program: the engine, the database connection and the user's statics
@@ -49,6 +50,61 @@ public sealed class GameHarness : IDisposable {
 		EngineHost.RunUntil(() => GAMEManager.instance.introState == IntroState.Wait ||
 			GAMEManager.instance.introState == IntroState.Stop, 120f);
 		return harness;
+	}
+
+	/// <summary>
+	/// A new data folder's path, for launches that share one (the caller deletes it).
+	/// </summary>
+	public static string TempDir() {
+		return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	}
+
+	/// <summary>
+	/// The first columns of the first row the query reads back from the game's database, as text
+	/// (null if no row); values bind to @0, @1, …
+	/// </summary>
+	public static string[] StoredRow(int columns, string sql, params object[] values) {
+		SqliteDataReader reader = DbAccess.instance.ExecuteQuery(sql, values);
+		string[] row = null;
+		if (reader.Read()) {
+			row = new string[columns];
+			for (int i = 0; i < columns; i++)
+				row[i] = reader.GetValue(i).ToString();
+		}
+		DbAccess.instance.CloseSqlConnection(false);
+		return row;
+	}
+
+	/// <summary>
+	/// The first column of StoredRow (null if no row).
+	/// </summary>
+	public static string Stored(string sql, params object[] values) {
+		string[] row = StoredRow(1, sql, values);
+		return row == null ? null : row[0];
+	}
+
+	/// <summary>
+	/// How many of the item the database holds, as the game reads its stored items.
+	/// </summary>
+	public static int StoredCount(string itemNo) {
+		return DataManager.instance.GetStoredItemsAll().Find(i => i.itemNo == itemNo).currCount;
+	}
+
+	/// <summary>
+	/// What the game writes to the console while the action runs (the engine stand-in prints
+	/// Debug.Log and what it does for the device there).
+	/// </summary>
+	public static string Logged(Action action) {
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			action();
+		}
+		finally {
+			Console.SetOut(console);
+		}
+		return log.ToString();
 	}
 
 	private static int ClosedPort() {

@@ -1,25 +1,16 @@
 // J01: first launch and login, through GAMEManager as player/ starts it.
-using System;
 using System.IO;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
 public class LaunchTests {
-	static string StoredUserId() {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select UserId from TB_Local_UserInfo;");
-		string userId = reader.Read() ? reader.GetValue(0).ToString() : null;
-		DbAccess.instance.CloseSqlConnection(false);
-		return userId;
-	}
-
-	static string TempDir() {
-		return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	internal static string StoredUserId() {
+		return GameHarness.Stored("select UserId from TB_Local_UserInfo;");
 	}
 
 	[Fact]
 	public void FirstLaunchBuildsTheDatabaseAndRegistersTheUserAndTheSecondReusesIt() {
-		string dir = TempDir();
+		string dir = GameHarness.TempDir();
 		try {
 			string userId;
 			using (GameHarness game = GameHarness.Launch(true, dir)) {
@@ -78,7 +69,7 @@ public class LaunchTests {
 
 	[Fact]
 	public void BannedOrUnknownUserStopsAtTheIntro() {
-		string dir = TempDir();
+		string dir = GameHarness.TempDir();
 		try {
 			using (GameHarness game = GameHarness.Launch(true, dir)) {
 				game.server.state.users[User.instance.userId].enable = "N";

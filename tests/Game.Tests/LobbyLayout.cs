@@ -53,6 +53,11 @@ internal static class LobbyLayout {
 		UIShop shop = Screen<UIShop>(root.transform);
 		shop.uiLevel = 1;
 		shop.rulletPanel = Screen<UIRullet>(shop.transform);
+		shop.itemDesc = shop.packDesc = Screen<UIShopDescription>(shop.transform);
+		shop.itemDesc.shopListView = Child<UIShopItemListView>(shop.itemDesc.transform);
+		shop.itemDesc.shopListView.prefItem = Prefab<UIItemView>(view => view.useMode = false).gameObject;
+		shop.resultDesc = Screen<UIShopResult>(shop.transform);
+		shop.resultDesc.prefItemView = shop.itemDesc.shopListView.prefItem;
 		ui.tabViews[(int)MainMenu.Shop] = shop;
 		ui.chestOpenPanel = Screen<UIOpenChest>(root.transform);
 		ui.pvpPanel = Screen<UIPvPPopup>(root.transform);

@@ -2,7 +2,6 @@
 // (TB_Local_MailBoxList).
 using System;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -85,7 +84,7 @@ public class MailTests {
 			MainUIManager ui = LobbyLayout.Open();
 			GameServer.ServerState.Mail gift = ServerMail(game, "Gift", 50, DateTime.Today.AddDays(7));
 			LocalMail("Gone", 7, DateTime.Now.AddHours(-1));
-			LocalMail("Soon", 3, DateTime.Now.AddSeconds(3));
+			LocalMail("Soon", 3, DateTime.Now.AddHours(1));
 			long blue = User.instance.blueGem.value;
 
 			UIMailBox box = OpenBox(ui);
@@ -101,9 +100,8 @@ public class MailTests {
 
 			// A local mail past its time can no longer be received, and its row, at its next
 			// minute's check, takes it out of the database and the box.
-			UIMail soon = Row(box, "Soon");
-			Thread.Sleep(3100);
-			soon.ConfirmReceiving();
+			ItemManager.instance.GetMailList().Single(m => m.title == "Soon").dueDate = DateTime.Now.AddSeconds(-1);
+			Row(box, "Soon").ConfirmReceiving();
 			Assert.Equal(blue, User.instance.blueGem.value);
 			Assert.Contains("Soon", Stored());
 			EngineHost.Run(61f);

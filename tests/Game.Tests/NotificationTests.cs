@@ -1,5 +1,6 @@
 // J30: a chest's ready time scheduled as a local notification when the chest is received, and
-// cancelled when it is rushed open (NoticeManager on the notifications stand-in).
+// cancelled when it is rushed open (NoticeManager on the notifications stand-in). The free chest's
+// own text is asserted in ShopTests, a chest already open left out in SettingsTests' chest alarm.
 using System;
 using Assets.SimpleAndroidNotifications;
 using UnityEngine;
@@ -23,24 +24,6 @@ public class NotificationTests {
 			// What the rush (UIChestItem.ReduceTime) calls before opening the chest.
 			NoticeManager.instance.RemoveChestNotice(chest);
 			Assert.Empty(NotificationManager.Scheduled);
-		}
-	}
-
-	[Fact]
-	public void FreeChestHasItsOwnTextAndAChestAlreadyOpenIsNotAnnounced() {
-		using (GameHarness game = GameHarness.Launch()) {
-			NotificationManager.CancelAll();
-			// The chest of the init data's Slot001 was received long ago: it is open.
-			Chest open = ItemManager.instance.chestInventory.Find(s => s.slotNo == "Slot001").chest;
-			NoticeManager.instance.AddChestNotice(open);
-			Assert.Empty(NotificationManager.Scheduled);
-
-			ChestSlot freeSlot = ItemManager.instance.chestInventory.Find(s => s.slotNo == "Slot000");
-			ItemManager.instance.RemoveChest(freeSlot);
-			Assert.True(ItemManager.instance.AddChest(DataManager.instance.GetChest("ChestNone0"), freeSlot));
-			var alert = Assert.Single(NotificationManager.Scheduled);
-			Assert.Equal(0, alert.Id);
-			Assert.Equal(LocalizationManager.instance.GetText("FreeChestOpenMsg"), alert.Message);
 		}
 	}
 }

@@ -2,17 +2,13 @@
 // billing stand-in, which answers unpaid unless the test itself approves the next purchase; a paid
 // purchase grants the gems and sends the payment to the server with addPayment.
 using System.Linq;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
 public class PurchaseTests {
 	static long PinkGemsInDatabase() {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select PinkGem from TB_Local_UserInfo;");
-		long gems = reader.Read() ? reader.GetInt64(0) : -1;
-		DbAccess.instance.CloseSqlConnection(false);
-		return gems;
+		return long.Parse(GameHarness.Stored("select PinkGem from TB_Local_UserInfo;"));
 	}
 
 	/// <summary>
@@ -21,11 +17,6 @@ public class PurchaseTests {
 	static UIShopItem ShopOffer(string shopNo) {
 		LobbyLayout.Open();
 		UIShop shop = UIShop.instance;
-		shop.itemDesc = LobbyLayout.Screen<UIShopDescription>(shop.transform);
-		shop.itemDesc.shopListView = LobbyLayout.Child<UIShopItemListView>(shop.itemDesc.transform);
-		shop.itemDesc.shopListView.prefItem = LobbyLayout.Prefab<UIItemView>().gameObject;
-		shop.resultDesc = LobbyLayout.Screen<UIShopResult>(shop.transform);
-		shop.resultDesc.prefItemView = shop.itemDesc.shopListView.prefItem;
 		shop.Open();
 		UIShopItem offer = LobbyLayout.Child<UIShopItem>(shop.transform);
 		offer.nextTimeView = LobbyLayout.Child<UIAlarmTimeView>(offer.transform);

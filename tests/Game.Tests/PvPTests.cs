@@ -38,6 +38,17 @@ public class PvPTests {
 		return pvp;
 	}
 
+	// The PvP popup opened by a player who may play (renamed once, a full deck); waits for the
+	// server's reply.
+	internal static UIPvPPopup OpenPvPPopup(MainUIManager ui) {
+		UIPvPPopup pvp = PvPPopup(ui);
+		User.instance.renameCount = 1;
+		FillDeck();
+		ui.OpenPvPPopup();
+		ServerScreens.WaitLoading();
+		return pvp;
+	}
+
 	// Another player who uploaded a deck (the player's own, as sent).
 	static GameServer.ServerState.User Rival(GameHarness game, string deck) {
 		GameServer.ServerState.User rival = new GameServer.ServerState.User {
@@ -51,13 +62,8 @@ public class PvPTests {
 	public void ADeckIsUploadedMatchedPlayedAndTheWinScored() {
 		using (GameHarness game = GameHarness.Launch()) {
 			MainUIManager ui = LobbyLayout.Open();
-			UIPvPPopup pvp = PvPPopup(ui);
-			User.instance.renameCount = 1;
-			FillDeck();
+			UIPvPPopup pvp = OpenPvPPopup(ui);
 			GameServer.ServerState.User me = game.server.state.users[User.instance.userId];
-
-			ui.OpenPvPPopup();
-			ServerScreens.WaitLoading();
 			Assert.Equal(JsonTransfer.GetJsonDeckData(Board.currBoard), me.pvpDeck);
 			Assert.Equal(Board.currBoard.GetBattleScore(), me.boardPower);
 			Assert.Equal(1000, User.instance.pvpWeekScore);
@@ -85,9 +91,7 @@ public class PvPTests {
 			Assert.Equal("Stage2001", PvPManager.instance.currStage.stageNo);
 
 			// The PvP stage won: the server scores it from the stored week scores (Elo, K 32).
-			bool finished = false;
-			PvPManager.instance.FinishCurrentPvP(StageState.Success, () => finished = true);
-			Assert.True(EngineHost.RunUntil(() => finished, 20f));
+			ServerScreens.WaitReply(done => PvPManager.instance.FinishCurrentPvP(StageState.Success, done));
 			Assert.Equal("W", match.result);
 			Assert.Equal(1016, me.weekScore);
 			Assert.Equal(1016, User.instance.pvpWeekScore);
@@ -125,9 +129,7 @@ public class PvPTests {
 			Assert.Equal(LocalizationManager.instance.GetText("NotEnoughChange"), LobbyLayout.LastMessage());
 
 			// A loss ends the session; with no coin left there is no new one.
-			bool started = false;
-			NetworkManager.instance.StartPvP(info, () => started = true);
-			Assert.True(EngineHost.RunUntil(() => started, 20f));
+			ServerScreens.WaitReply(done => NetworkManager.instance.StartPvP(info, done));
 			PvPManager.instance.FinishCurrentPvP(StageState.Failure);
 			Assert.True(EngineHost.RunUntil(() => User.instance.pvpWeekScore != 1000, 20f));
 			Assert.Equal(984, User.instance.pvpWeekScore);
@@ -148,16 +150,10 @@ public class PvPTests {
 		using (GameHarness game = GameHarness.Launch()) {
 			FillDeck();
 			PvPInfo info = PvPManager.instance.GetPvPInfo();
-			bool done = false;
-			NetworkManager.instance.UpdateMyDeck(() => done = true);
-			Assert.True(EngineHost.RunUntil(() => done, 20f));
+			ServerScreens.WaitReply(done => NetworkManager.instance.UpdateMyDeck(done));
 			Rival(game, game.server.state.users[User.instance.userId].pvpDeck);
-			done = false;
-			NetworkManager.instance.MatchDeck(info, () => done = true);
-			Assert.True(EngineHost.RunUntil(() => done, 20f));
-			done = false;
-			NetworkManager.instance.StartPvP(info, () => done = true);
-			Assert.True(EngineHost.RunUntil(() => done, 20f));
+			ServerScreens.WaitReply(done => NetworkManager.instance.MatchDeck(info, done));
+			ServerScreens.WaitReply(done => NetworkManager.instance.StartPvP(info, done));
 
 			info.UsePvPCoin(1);
 			for (int i = 0; i < PvPInfo.maxWinCount; i++) {

@@ -30,9 +30,7 @@ public class RaidTests {
 
 	static void RunRaid(int score) {
 		User.instance.raidLastScore = score;
-		bool done = false;
-		NetworkManager.instance.FinishRaid(User.instance, () => done = true);
-		Assert.True(EngineHost.RunUntil(() => done, 20f));
+		ServerScreens.WaitReply(done => NetworkManager.instance.FinishRaid(User.instance, done));
 	}
 
 	[Fact]
@@ -89,22 +87,14 @@ public class RaidTests {
 			Assert.Equal(LocalizationManager.instance.GetText("ExceedTrialCount"), LobbyLayout.LastMessage());
 			Assert.Empty(game.server.state.raidRuns);
 
-			bool started = false;
-			NetworkManager.instance.StartRaid(User.instance, () => started = true);
-			Assert.True(EngineHost.RunUntil(() => started, 20f));
+			ServerScreens.WaitReply(started => NetworkManager.instance.StartRaid(User.instance, started));
 			RunRaid(100);
 
 			// A run is scored once, and only in the season it started in.
-			bool failed = false;
-			NetworkManager.instance.FinishRaid(User.instance, null, () => failed = true);
-			Assert.True(EngineHost.RunUntil(() => failed, 20f));
-			started = false;
-			NetworkManager.instance.StartRaid(User.instance, () => started = true);
-			Assert.True(EngineHost.RunUntil(() => started, 20f));
+			ServerScreens.WaitReply(failed => NetworkManager.instance.FinishRaid(User.instance, null, failed));
+			ServerScreens.WaitReply(started => NetworkManager.instance.StartRaid(User.instance, started));
 			game.server.state.raidRuns.Last().season--;
-			failed = false;
-			NetworkManager.instance.FinishRaid(User.instance, null, () => failed = true);
-			Assert.True(EngineHost.RunUntil(() => failed, 20f));
+			ServerScreens.WaitReply(failed => NetworkManager.instance.FinishRaid(User.instance, null, failed));
 			Assert.Equal(100, me.raidWeekScore);
 		}
 	}

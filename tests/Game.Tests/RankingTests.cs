@@ -63,11 +63,7 @@ public class RankingTests {
 			Assert.Equal(3000, User.instance.raidTotalScore);
 
 			// The PvP popup's week ranking, and the rival's uploaded deck from its row.
-			User.instance.renameCount = 1;
-			PvPTests.FillDeck();
-			UIPvPPopup pvp = PvPTests.PvPPopup(ui);
-			ui.OpenPvPPopup();
-			ServerScreens.WaitLoading();
+			UIPvPPopup pvp = PvPTests.OpenPvPPopup(ui);
 			game.server.state.users["901"].pvpDeck = me.pvpDeck;
 			pvp.SelectTab(pvp.tabBtns[1]);
 			EngineHost.Run(1f);
@@ -86,11 +82,7 @@ public class RankingTests {
 		using (GameHarness game = GameHarness.Launch()) {
 			MainUIManager ui = LobbyLayout.Open();
 			game.server.state.users[User.instance.userId].weekWin = 1;
-			User.instance.renameCount = 1;
-			PvPTests.FillDeck();
-			UIPvPPopup pvp = PvPTests.PvPPopup(ui);
-			ui.OpenPvPPopup();
-			ServerScreens.WaitLoading();
+			UIPvPPopup pvp = PvPTests.OpenPvPPopup(ui);
 			pvp.SelectTab(pvp.tabBtns[1]);
 			EngineHost.Run(1f);
 			Assert.Empty(Names(pvp.rankingGrid));

@@ -3,7 +3,6 @@
 // gems.
 using System;
 using System.Linq;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
@@ -31,11 +30,7 @@ public class RouletteTests {
 	}
 
 	static int[] StoredWheel() {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select RulletNo, UseCount, InitCount from TB_Local_RulletInfo;");
-		reader.Read();
-		int[] row = { reader.GetInt32(0), reader.GetInt32(1), reader.GetInt32(2) };
-		DbAccess.instance.CloseSqlConnection(false);
-		return row;
+		return Array.ConvertAll(GameHarness.StoredRow(3, "select RulletNo, UseCount, InitCount from TB_Local_RulletInfo;"), int.Parse);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // The lobby screens of the server jobs (mailbox, profile, PvP, raid, rankings, backup), laid out on
 // LobbyLayout's lobby with the stack levels a scene gives them: a popup window of the lobby 2, its
 // tabs and sub-views 3, what opens from them 4 (message popups are 9).
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -30,10 +31,18 @@ static class ServerScreens {
 	}
 
 	/// <summary>
+	/// A server call made, then frames until the callback it is handed comes.
+	/// </summary>
+	public static void WaitReply(Action<EventDelegate.Callback> call) {
+		bool done = false;
+		call(() => done = true);
+		Assert.True(EngineHost.RunUntil(() => done, 20f));
+	}
+
+	/// <summary>
 	/// OK on the last message popup shown.
 	/// </summary>
 	public static void PressOK() {
-		Transform popups = UIManager.instance.popupPanel;
-		popups.GetChild(popups.childCount - 1).GetComponent<UIMessagePopup>().OnOK();
+		StageScene.LastPopup().OnOK();
 	}
 }

@@ -1,10 +1,7 @@
 // J29 settings (sound, chest alarm, zoom, review link, full reset) through UISetting's handlers, and
 // J04 the in-stage auto-battle toggle through UIBoard, as their buttons call them.
-using System;
 using System.IO;
-using System.Reflection;
 using Assets.SimpleAndroidNotifications;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
@@ -16,32 +13,8 @@ public class SettingsTests {
 	internal static void GivePopups() {
 		UIManager ui = UIManager.instance;
 		ui.popupPanel = new GameObject("PopupPanel").transform;
-		ui.prefLoading = Prefab("Loading");
-		ui.prefAlert = MessagePrefab("Alert");
-		ui.prefMsgPopup = MessagePrefab("Message");
-		ui.prefOKPopup = MessagePrefab("OKPopup");
-	}
-
-	static GameObject Prefab(string name) {
-		GameObject prefab = new GameObject(name);
-		prefab.SetActive(false);
-		return prefab;
-	}
-
-	static GameObject MessagePrefab(string name) {
-		GameObject prefab = Prefab(name);
-		UIMessagePopup popup = prefab.AddComponent<UIMessagePopup>();
-		GameObject label = new GameObject("Label");
-		label.transform.SetParent(prefab.transform);
-		SetField(popup, "messageLabel", label.AddComponent<UILabel>());
-		return prefab;
-	}
-
-	/// <summary>
-	/// Sets a serialized private field, as a scene asset would.
-	/// </summary>
-	static void SetField(object target, string name, object value) {
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+		ui.prefLoading = LobbyLayout.Prefab<UIWidget>().gameObject;
+		ui.prefAlert = ui.prefMsgPopup = ui.prefOKPopup = LobbyLayout.Prefab<UIMessagePopup>().gameObject;
 	}
 
 	/// <summary>
@@ -61,16 +34,9 @@ public class SettingsTests {
 		return LobbyLayout.Child<UISetting>(null);
 	}
 
-	static string UserIdInDatabase() {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select UserId from TB_Local_UserInfo;");
-		string userId = reader.Read() ? reader.GetValue(0).ToString() : null;
-		DbAccess.instance.CloseSqlConnection(false);
-		return userId;
-	}
-
 	[Fact]
 	public void SettingsAreKeptAndTheFullResetRebuildsTheDatabase() {
-		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		string dir = GameHarness.TempDir();
 		try {
 			using (GameHarness game = GameHarness.Launch(true, dir)) {
 				UISetting setting = SettingPopup();
@@ -85,16 +51,7 @@ public class SettingsTests {
 				Assert.Equal("Off", setting.bgSound.text);
 				Assert.Equal("On", setting.screenMode.text);
 
-				TextWriter console = Console.Out;
-				StringWriter log = new StringWriter();
-				Console.SetOut(log);
-				try {
-					setting.GoToReviewLink();
-				}
-				finally {
-					Console.SetOut(console);
-				}
-				Assert.Contains("market://details?id=" + Application.identifier, log.ToString());
+				Assert.Contains("market://details?id=" + Application.identifier, GameHarness.Logged(setting.GoToReviewLink));
 			}
 
 			// The next run reads them back; then the full reset wipes them and rebuilds the database.
@@ -102,7 +59,7 @@ public class SettingsTests {
 				Assert.True(SoundManager.instance.effectMute);
 				Assert.True(SoundManager.instance.bgMute);
 				Assert.Equal(2f, GAMEManager.instance.screenZoom);
-				Assert.False(string.IsNullOrEmpty(UserIdInDatabase()));
+				Assert.False(string.IsNullOrEmpty(LaunchTests.StoredUserId()));
 
 				// Opened from the lobby, the popup shows them.
 				MainUIManager ui = LobbyLayout.Open();
@@ -124,7 +81,7 @@ public class SettingsTests {
 				Assert.True(EngineHost.RunUntil(() => EngineHost.quitRequested, 60f));
 				Assert.False(PlayerPrefs.HasKey("BGVolume"));
 				Assert.False(PlayerPrefs.HasKey("ScreenZoom"));
-				Assert.Equal(string.Empty, UserIdInDatabase());
+				Assert.Equal(string.Empty, LaunchTests.StoredUserId());
 				Assert.Equal(GAMEManager.dbVersion, User.instance.version);
 			}
 		}
@@ -159,18 +116,12 @@ public class SettingsTests {
 		}
 	}
 
+	/// <summary>
+	/// A stage's board, as the stage scene makes it from the board prefab.
+	/// </summary>
 	static UIBoard StageBoard() {
-		GameObject go = new GameObject("Board");
-		UIBoard board = go.AddComponent<UIBoard>();
+		UIBoard board = UnityEngine.Object.Instantiate(StageScene.Board("Board00"));
 		board.currBoard = Board.currBoard;
-		board.autoToggle = go.AddComponent<UIToggle>();
-		board.autoLocker = new GameObject("AutoLocker");
-		board.manaBar = new GameObject("ManaBar").AddComponent<UIGaugeBar>();
-		board.unitSlots = new UICoinSlot[Board.maxUnitCoinCount];
-		for (int i = 0; i < board.unitSlots.Length; i++)
-			board.unitSlots[i] = new GameObject("Slot").AddComponent<UIUnitCoinSlot>();
-		board.magicSlots = new UICoinSlot[0];
-		board.legendSlot = new GameObject("LegendSlot").AddComponent<UIUnitCoinSlot>();
 		return board;
 	}
 

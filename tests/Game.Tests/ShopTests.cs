@@ -1,6 +1,5 @@
 // J08: the free chest of the shop (slot Slot000); J09: buying with gems in the lobby's shop tab.
 using System;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
@@ -20,14 +19,6 @@ public class ShopTests {
 		}).gameObject;
 		shop.prefShopPackage = LobbyLayout.Prefab<UIShopPackage>().gameObject;
 		shop.recmdPackage = LobbyLayout.Child<UIShopPackage>(shop.transform);
-		shop.itemDesc = LobbyLayout.Screen<UIShopDescription>(shop.transform);
-		shop.itemDesc.shopListView = LobbyLayout.Child<UIShopItemListView>(shop.itemDesc.transform);
-		shop.itemDesc.shopListView.prefItem = LobbyLayout.Prefab<UIItemView>(view => view.useMode = false).gameObject;
-		shop.packDesc = shop.itemDesc;
-		shop.resultDesc = LobbyLayout.Screen<UIShopResult>(shop.transform);
-		shop.resultDesc.prefItemView = shop.itemDesc.shopListView.prefItem;
-		shop.uiLevel = 1;
-		shop.itemDesc.uiLevel = shop.resultDesc.uiLevel = 2;
 		shop.Open();
 		ui.ShowShopView();
 		EngineHost.Step();
@@ -45,11 +36,7 @@ public class ShopTests {
 	/// PurchaseCount and LastTime of the shop row.
 	/// </summary>
 	static string[] StoredOffer(string shopNo) {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select PurchaseCount, LastTime from TB_Local_ShopList where ShopNo = @0;", shopNo);
-		reader.Read();
-		string[] row = { reader.GetValue(0).ToString(), reader.GetValue(1).ToString() };
-		DbAccess.instance.CloseSqlConnection(false);
-		return row;
+		return GameHarness.StoredRow(2, "select PurchaseCount, LastTime from TB_Local_ShopList where ShopNo = @0;", shopNo);
 	}
 
 	[Fact]

@@ -59,9 +59,7 @@ public class SimulatorTests {
 
 			// The stage boss falls: the clear is stored, the rewards are listed but not granted.
 			long gems = User.instance.blueGem.value;
-			UIUnit boss = null;
-			Assert.True(EngineHost.RunUntil(() => (boss = UnitManager.instance.GetBossUnit(Team.Enemy)) != null && boss.isTargettable, 30f));
-			StageScene.Kill(boss);
+			StageScene.Kill(StageScene.Boss(Team.Enemy));
 			Assert.True(EngineHost.RunUntil(() => stage.currState == StageState.Success, 5f));
 			Assert.Equal(1, StageScene.ClearOrder("Region0101"));
 			Assert.NotEmpty(stage.rewardList);

@@ -9,6 +9,7 @@ using System.Reflection;
 using Mono.Data.Sqlite;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 internal static class StageScene {
 	static GameObject prefabs;
@@ -186,7 +187,7 @@ internal static class StageScene {
 		return unit;
 	}
 
-	static UIBoard Board(string name) {
+	internal static UIBoard Board(string name) {
 		return Prefab<UIBoard>(name, b => {
 			b.manaBar = Gauge(LobbyLayout.Child<UIGaugeBar>(b.transform));
 			b.unitSlots = new UICoinSlot[global::Board.maxUnitCoinCount];
@@ -202,6 +203,15 @@ internal static class StageScene {
 	}
 
 	/// <summary>
+	/// The team's boss once it is on the map and can be hit.
+	/// </summary>
+	public static UIUnit Boss(Team team) {
+		UIUnit boss = null;
+		Assert.True(EngineHost.RunUntil(() => (boss = UnitManager.instance.GetBossUnit(team)) != null && boss.isTargettable, 40f));
+		return boss;
+	}
+
+	/// <summary>
 	/// A blow that takes the unit's whole life.
 	/// </summary>
 	public static void Kill(UIUnit unit) {
@@ -212,11 +222,7 @@ internal static class StageScene {
 	/// The region's clear order as the database holds it.
 	/// </summary>
 	public static int ClearOrder(string regionNo) {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select ClearStageOrder from TB_Local_RegionList where RegionNo = @0;", regionNo);
-		reader.Read();
-		int order = reader.GetInt32(0);
-		DbAccess.instance.CloseSqlConnection(false);
-		return order;
+		return int.Parse(GameHarness.Stored("select ClearStageOrder from TB_Local_RegionList where RegionNo = @0;", regionNo));
 	}
 
 	/// <summary>

@@ -35,8 +35,7 @@ public class StageTests {
 			// The two spawn rows at 2 s are one frame: both lanes' monsters came in together.
 			Assert.Equal(new[] { "Unit201", "Unit203" }, Monsters().Select(u => u.unitInfo.no).OrderBy(n => n));
 			// The stage boss comes at 20 s; its fall (a kill for the quests) clears the stage.
-			UIUnit boss = null;
-			Assert.True(EngineHost.RunUntil(() => (boss = UnitManager.instance.GetBossUnit(Team.Enemy)) != null && boss.isTargettable, 30f));
+			UIUnit boss = StageScene.Boss(Team.Enemy);
 			long gems = User.instance.blueGem.value;
 			StageScene.Kill(boss);
 			Assert.True(EngineHost.RunUntil(() => stage.currState == StageState.Success, 5f));

@@ -1,18 +1,12 @@
 // J02: the main story advancing through its steps (saved only on its rest steps), the scene talks
 // read from the database, and the tutorials queued, shown one at a time on the lobby's tutorial
 // panel and marked shown (StoryManager, SpeechManager, TutorialManager).
-using System;
-using System.IO;
-using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
 
 public class StoryTests {
 	static int StoredProcess(string scenarioId) {
-		SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select CurrProcess from TB_Local_ScenarioInfo where ScenarioId = @0;", scenarioId);
-		int process = reader.Read() ? reader.GetInt32(0) : -1;
-		DbAccess.instance.CloseSqlConnection(false);
-		return process;
+		return int.Parse(GameHarness.Stored("select CurrProcess from TB_Local_ScenarioInfo where ScenarioId = @0;", scenarioId));
 	}
 
 	/// <summary>
@@ -35,22 +29,16 @@ public class StoryTests {
 			story.ToNextStory();
 			Assert.Equal(StoryManager.startMainProcess, StoredProcess("MainStory"));
 
-			TextWriter console = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try {
+			string log = GameHarness.Logged(() => {
 				// The lobby's start plays the opening talk; the step it moves to is not saved.
 				Assert.True(story.DoMainStartStories());
 				Assert.Equal(2, story.storyProcess);
 				Assert.Equal(StoryManager.startMainProcess, StoredProcess("MainStory"));
 				Assert.True(EngineHost.RunUntil(() => story.storyProcess == StoryManager.firstStageProcess, 10f));
-			}
-			finally {
-				Console.SetOut(console);
-			}
+			});
 			LocalizationManager text = LocalizationManager.instance;
-			Assert.Contains(text.GetText("Hero") + ": " + text.GetText("S008_1"), log.ToString());
-			Assert.Contains(text.GetText("Guide") + ": " + text.GetText("S008_2"), log.ToString());
+			Assert.Contains(text.GetText("Hero") + ": " + text.GetText("S008_1"), log);
+			Assert.Contains(text.GetText("Guide") + ": " + text.GetText("S008_2"), log);
 			Assert.Equal(StoryManager.firstStageProcess, StoredProcess("MainStory"));
 
 			// The three opening tutorials show one at a time; each is marked shown as it starts.

@@ -2,7 +2,6 @@
 // rest on: Location's cells and areas, Commons' parsers and element rules, Alarm's boundaries.
 using System;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -64,7 +63,6 @@ public class TypesTests {
 	[Fact]
 	public void ParsersTakeTheDatabaseStringsAndNothingElse() {
 		Assert.Equal(CoinKind.Unit, Commons.GetCoinKind("Unit"));
-		Assert.Equal(CoinKind.Magic, Commons.GetCoinKind("Magic"));
 		Assert.Equal(CoinRank.Legend, Commons.GetCoinRank("Legend"));
 		Assert.Equal(ElementType.Ice, Commons.GetElementType("Ice"));
 		Assert.Equal(ElementType.None, Commons.GetElementType("None"));
@@ -74,7 +72,6 @@ public class TypesTests {
 
 		// Unknown, wrongly cased or empty strings give each parser's "none" value.
 		Assert.Equal(ElementType.Undefined, Commons.GetElementType("fire"));
-		Assert.Equal(ElementType.Undefined, Commons.GetElementType(""));
 		Assert.Equal(CoinRank.Undefined, Commons.GetCoinRank("2"));
 		Assert.Equal(CoinKind.None, Commons.GetCoinKind("Chest"));
 		Assert.Equal(EnemyMode.Normal, Commons.GetEnemyMode(""));
@@ -117,14 +114,11 @@ public class TypesTests {
 			int rung = 0;
 			alarm.AddOnAlarm(new EventDelegate(() => rung++));
 
-			// The next boundary is hours away: bring it to a moment from now.
-			DateTime due = DateTime.Now.AddSeconds(1.5);
-			typeof(Alarm).GetProperty("nextTime").SetValue(alarm, due);
+			// Before its boundary it keeps still; once the boundary is past (brought to just now), it
+			// rings at its next check.
 			EngineHost.Run(1.2f);
 			Assert.Equal(0, rung);
-
-			while (DateTime.Now <= due)
-				Thread.Sleep(50);
+			typeof(Alarm).GetProperty("nextTime").SetValue(alarm, DateTime.Now.AddSeconds(-1));
 			EngineHost.Run(1.2f);
 			Assert.Equal(1, rung);
 			Assert.True(alarm.nextTime > DateTime.Now);

@@ -14,17 +14,11 @@ public class UnitTests {
 		return ui.unitList.coinView.gridItems.Find(i => i.coin != null && i.coin.coinInfo.coinNo == coinNo);
 	}
 
-	static int StoredCount(string itemNo) {
-		return DataManager.instance.GetStoredItemsAll().Find(i => i.itemNo == itemNo).currCount;
-	}
-
 	/// <summary>
 	/// A column (Level, Experience, EvolutionLevel) of the unit's stored row.
 	/// </summary>
 	static long Stored(string column, string unitNo) {
-		Mono.Data.Sqlite.SqliteDataReader reader = DbAccess.instance.ExecuteQuery("select " + column + " from TB_Local_UnitList where UnitNo = @0;", unitNo);
-		reader.Read();
-		return reader.GetInt64(0);
+		return long.Parse(GameHarness.Stored("select " + column + " from TB_Local_UnitList where UnitNo = @0;", unitNo));
 	}
 
 	/// <summary>
@@ -67,7 +61,7 @@ public class UnitTests {
 		using (GameHarness game = GameHarness.Launch()) {
 			MainUIManager ui = LobbyLayout.Open();
 			DataManager.instance.GetCoin("Coin0001").Add(3);
-			int parts = StoredCount("Item0101");
+			int parts = GameHarness.StoredCount("Item0101");
 			Unit unit = Select(ui, "Unit001");
 			ui.unitView.SetUpgradeMode();
 			UICoinGridItem pick = CoinItem(ui, "Coin0001");
@@ -79,7 +73,7 @@ public class UnitTests {
 			Assert.Equal(1, DataManager.instance.GetCoin("Coin0001").haveCount);
 			Assert.Equal(3, Stored("Experience", "Unit001"));
 			Assert.Equal(3, Stored("Experience", "Unit002"));
-			Assert.InRange(StoredCount("Item0101"), parts + 3, parts + 6);
+			Assert.InRange(GameHarness.StoredCount("Item0101"), parts + 3, parts + 6);
 			EngineHost.Run(5f);
 			Assert.True(ui.extractPanel.isOpened);
 
@@ -141,14 +135,14 @@ public class UnitTests {
 			MainUIManager ui = LobbyLayout.Open();
 			Unit unit = MaxLevel(ui);
 			long blue = User.instance.blueGem.value;
-			int stones = StoredCount("Item0300"), fire = StoredCount("Item0201");
+			int stones = GameHarness.StoredCount("Item0300"), fire = GameHarness.StoredCount("Item0201");
 
 			ui.unitView.EvolutionUnit();
 			Assert.True(ui.evolInfoPanel.isOpened);
 			Assert.True(ui.evolInfoPanel.evolBtn.isEnabled);
 			ui.evolInfoPanel.Evolve();
-			Assert.Equal(stones - 1, StoredCount("Item0300"));
-			Assert.Equal(fire - 2, StoredCount("Item0201"));
+			Assert.Equal(stones - 1, GameHarness.StoredCount("Item0300"));
+			Assert.Equal(fire - 2, GameHarness.StoredCount("Item0201"));
 			Assert.Equal(blue - 100, User.instance.blueGem.value);
 			Assert.Equal(1, Stored("EvolutionLevel", "Unit001"));
 			Assert.Equal(1, Stored("Level", "Unit001"));
@@ -184,7 +178,7 @@ public class UnitTests {
 			DataManager.instance.GetCoin("Coin0003").Add(2);
 			ui.InitMainView();
 			Assert.True(ui.extraCoinIcon.activeSelf);
-			int parts = StoredCount("Item0101");
+			int parts = GameHarness.StoredCount("Item0101");
 
 			ui.ShowUnitListView();
 			ui.unitList.ExtractExtras();
@@ -193,7 +187,7 @@ public class UnitTests {
 			Assert.Equal(1, DataManager.instance.GetCoin("Coin0002").haveCount);
 			Assert.Equal(3, Stored("Experience", "Unit001"));
 			Assert.Equal(1, Stored("Experience", "Unit003"));
-			Assert.InRange(StoredCount("Item0101"), parts + 3, parts + 6);
+			Assert.InRange(GameHarness.StoredCount("Item0101"), parts + 3, parts + 6);
 			Assert.False(ui.extraCoinIcon.activeSelf);
 			EngineHost.Run(5f);
 			Assert.True(ui.extractPanel.isOpened);
