@@ -17,7 +17,6 @@ namespace Mono.Data.Sqlite {
 		}
 
 		public void Open() { inner.Open(); }
-		public void Close() { inner.Close(); }
 		public void Dispose() { inner.Dispose(); }
 
 		public SqliteCommand CreateCommand() {

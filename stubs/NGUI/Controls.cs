@@ -1,8 +1,6 @@
 // Stand-in of NGUI's controls (UIButton, UIButtonColor, UIToggle, UIInput, UIProgressBar, UICamera):
 // a small working replacement written from the game's callers. No input arrives here: controls hold
-// their state, run their EventDelegate lists when their value changes, and a button runs onClick
-// when OnClick is called on it (NGUI's click message).
-using System.Collections.Generic;
+// the state the game sets, and a button shows its enabled or disabled colour and sprite.
 using UnityEngine;
 
 public abstract class UIWidgetContainer : MonoBehaviour {
@@ -54,8 +52,6 @@ public class UIButtonColor : UIWidgetContainer {
 }
 
 public class UIButton : UIButtonColor {
-	public List<EventDelegate> onClick = new List<EventDelegate>();
-
 	bool mEnabled = true;
 	string mNormalSprite;
 	string mDisabledSprite;
@@ -91,10 +87,6 @@ public class UIButton : UIButtonColor {
 		}
 	}
 
-	public void OnClick() {
-		if (mEnabled) EventDelegate.Execute(onClick);
-	}
-
 	protected override void UpdateColor() {
 		if (mEnabled) {
 			base.UpdateColor();
@@ -114,53 +106,33 @@ public class UIButton : UIButtonColor {
 }
 
 /// <summary>
-/// A checkbox or tab. Toggles sharing a non-zero group are exclusive: turning one on turns the
-/// others off. onChange runs for each toggle whose value changed (unless notify is false).
+/// A checkbox or tab: on or off.
 /// </summary>
 public class UIToggle : UIWidgetContainer {
-	public int group;
-	public List<EventDelegate> onChange = new List<EventDelegate>();
-
 	bool mIsActive;
 
 	public bool value {
 		get { return mIsActive; }
-		set { Set(value, true); }
+		set { mIsActive = value; }
 	}
 
-	public void Set(bool state, bool notify = true) {
-		if (mIsActive == state) return;
-		if (state && group != 0) {
-			foreach (UIToggle other in FindObjectsOfType<UIToggle>()) {
-				if (other != this && other.group == group && other.mIsActive) other.Set(false, notify);
-			}
-		}
+	/// <summary>
+	/// No handler is hooked to a toggle here, so there is no one to notify.
+	/// </summary>
+	public void Set(bool state, bool notify) {
 		mIsActive = state;
-		if (notify) EventDelegate.Execute(onChange);
 	}
 }
 
 /// <summary>
-/// A text field: its value is shown on its label, and onChange runs when the value changes.
+/// A text field: its value is shown on its label.
 /// </summary>
 public class UIInput : MonoBehaviour {
 	public UILabel label;
 	public bool selectAllTextOnFocus = true;
-	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	string mValue = "";
-
-	public string value {
-		get { return mValue; }
-		set { Set(value, true); }
-	}
-
-	public void Set(string value, bool notify = true) {
-		value = value ?? "";
-		if (mValue == value) return;
-		mValue = value;
-		if (label != null) label.text = value;
-		if (notify) EventDelegate.Execute(onChange);
+	public void Set(string value) {
+		if (label != null) label.text = value ?? "";
 	}
 
 	/// <summary>
@@ -171,22 +143,16 @@ public class UIInput : MonoBehaviour {
 }
 
 /// <summary>
-/// A bar whose value is kept within 0..1; onChange runs when it changes.
+/// A bar whose value is kept within 0..1.
 /// </summary>
 public class UIProgressBar : UIWidgetContainer {
 	public UIWidget backgroundWidget;
-	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	float mValue = 1f;
 
 	public float value {
 		get { return mValue; }
-		set {
-			float v = value < 0f ? 0f : (value > 1f ? 1f : value);
-			if (mValue == v) return;
-			mValue = v;
-			EventDelegate.Execute(onChange);
-		}
+		set { mValue = value < 0f ? 0f : (value > 1f ? 1f : value); }
 	}
 }
 

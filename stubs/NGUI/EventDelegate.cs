@@ -21,8 +21,6 @@ public class EventDelegate {
 		}
 	}
 
-	public bool oneShot;
-
 	MonoBehaviour mTarget;
 	string mMethodName;
 	Callback mCallback;
@@ -122,8 +120,7 @@ public class EventDelegate {
 	}
 
 	/// <summary>
-	/// Executes every delegate of the list in order; one-shot delegates are removed after they ran.
-	/// A delegate may change the list while it runs.
+	/// Executes every delegate of the list in order. A delegate may change the list while it runs.
 	/// </summary>
 	public static void Execute(List<EventDelegate> list) {
 		if (list == null) return;
@@ -136,14 +133,12 @@ public class EventDelegate {
 			del.Execute();
 			if (i >= list.Count) break;
 			if (list[i] != del) continue;
-			if (del.oneShot) list.RemoveAt(i);
-			else i++;
+			i++;
 		}
 	}
 
-	public static void Add(List<EventDelegate> list, EventDelegate del, bool oneShot = false) {
+	public static void Add(List<EventDelegate> list, EventDelegate del) {
 		if (list == null || del == null || list.Contains(del)) return;
-		del.oneShot = oneShot;
 		list.Add(del);
 	}
 

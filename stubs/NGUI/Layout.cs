@@ -3,32 +3,16 @@
 // moves its panel (and the panel's clip offset the other way) to show its content, and a spring
 // panel eases a panel to a position over frames.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Places its children in cells of cellWidth by cellHeight: along a line (arrangement), with
-/// maxPerLine cells a line (0 = one line), in child order or sorted.
+/// Places its active children in cells of cellWidth by cellHeight, in child order, along a row with
+/// maxPerLine cells a row (0 = one row).
 /// </summary>
 public class UIGrid : UIWidgetContainer {
-	public enum Arrangement {
-		Horizontal,
-		Vertical,
-	}
-
-	public enum Sorting {
-		None,
-		Alphabetic,
-		Horizontal,
-		Vertical,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public Sorting sorting = Sorting.None;
 	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool hideInactive = true;
 
 	/// <summary>
 	/// The children that Reposition places, in their placing order.
@@ -38,15 +22,7 @@ public class UIGrid : UIWidgetContainer {
 		List<Transform> list = new List<Transform>();
 		for (int i = 0; i < t.childCount; i++) {
 			Transform child = t.GetChild(i);
-			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
-		}
-		switch (sorting) {
-			case Sorting.Alphabetic:
-				return list.OrderBy(c => c.name, System.StringComparer.Ordinal).ToList();
-			case Sorting.Horizontal:
-				return list.OrderBy(c => c.localPosition.x).ToList();
-			case Sorting.Vertical:
-				return list.OrderBy(c => -c.localPosition.y).ToList();
+			if (child.gameObject.activeSelf) list.Add(child);
 		}
 		return list;
 	}
@@ -58,34 +34,27 @@ public class UIGrid : UIWidgetContainer {
 			int cell = maxPerLine > 0 ? i % maxPerLine : i;
 			Transform t = list[i];
 			Vector3 pos = t.localPosition;
-			if (arrangement == Arrangement.Horizontal) {
-				pos.x = cell * cellWidth;
-				pos.y = -line * cellHeight;
-			}
-			else {
-				pos.x = line * cellWidth;
-				pos.y = -cell * cellHeight;
-			}
+			pos.x = cell * cellWidth;
+			pos.y = -line * cellHeight;
 			t.localPosition = pos;
 		}
 	}
 }
 
 /// <summary>
-/// Places its children in rows of `columns` (0 = one row), each cell as wide and tall as the largest
-/// widgets of its column and row, with padding around each cell.
+/// Places its active children in rows of `columns` (0 = one row), each cell as wide and tall as the
+/// largest widgets of its column and row, with padding around each cell.
 /// </summary>
 public class UITable : UIWidgetContainer {
 	public int columns;
 	public Vector2 padding;
-	public bool hideInactive = true;
 
 	public virtual void Reposition() {
 		Transform t = transform;
 		List<Transform> list = new List<Transform>();
 		for (int i = 0; i < t.childCount; i++) {
 			Transform child = t.GetChild(i);
-			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
+			if (child.gameObject.activeSelf) list.Add(child);
 		}
 		int n = list.Count;
 		if (n == 0) return;
@@ -124,20 +93,13 @@ public class UITable : UIWidgetContainer {
 }
 
 /// <summary>
-/// Scrolls its content (the widgets under it) inside its panel's clip rect by moving the panel and
-/// moving the clip offset back, so the clip rect stays where it is on screen.
+/// Scrolls its content (the widgets under it) sideways inside its panel's clip rect by moving the
+/// panel and moving the clip offset back, so the clip rect stays where it is on screen.
 /// </summary>
 [RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour {
-	public enum Movement {
-		Horizontal,
-		Vertical,
-		Unrestricted,
-	}
-
 	public delegate void OnDragNotification();
 
-	public Movement movement = Movement.Horizontal;
 	/// <summary>
 	/// Runs when the content comes to rest after a spring move.
 	/// </summary>
@@ -147,16 +109,8 @@ public class UIScrollView : MonoBehaviour {
 		get { return GetComponent<UIPanel>(); }
 	}
 
-	bool canMoveHorizontally {
-		get { return movement != Movement.Vertical; }
-	}
-
-	bool canMoveVertically {
-		get { return movement != Movement.Horizontal; }
-	}
-
 	/// <summary>
-	/// Brings the content's top-left to the clip rect's top-left. Only while the scroll view is
+	/// Brings the content's left edge to the clip rect's left edge. Only while the scroll view is
 	/// enabled and active.
 	/// </summary>
 	public void ResetPosition() {
@@ -164,30 +118,22 @@ public class UIScrollView : MonoBehaviour {
 		Vector2 min, max, clipMin, clipMax;
 		if (!GetRects(out min, out max, out clipMin, out clipMax)) return;
 		StopSpring();
-		float dx = canMoveHorizontally ? clipMin.x - min.x : 0f;
-		float dy = canMoveVertically ? clipMax.y - max.y : 0f;
-		if (dx != 0f || dy != 0f) MoveRelative(new Vector3(dx, dy, 0f));
+		float dx = clipMin.x - min.x;
+		if (dx != 0f) MoveRelative(new Vector3(dx, 0f, 0f));
 	}
 
 	/// <summary>
-	/// Pulls the content back inside the clip rect (top-left first where it is smaller), at once or
+	/// Pulls the content back inside the clip rect (left edge first where it is narrower), at once or
 	/// with a spring. True when it had to move.
 	/// </summary>
 	public bool RestrictWithinBounds(bool instant) {
 		Vector2 min, max, clipMin, clipMax;
 		if (!GetRects(out min, out max, out clipMin, out clipMax)) return false;
 		float dx = 0f;
-		float dy = 0f;
-		if (canMoveHorizontally) {
-			if (max.x - min.x <= clipMax.x - clipMin.x || min.x > clipMin.x) dx = clipMin.x - min.x;
-			else if (max.x < clipMax.x) dx = clipMax.x - max.x;
-		}
-		if (canMoveVertically) {
-			if (max.y - min.y <= clipMax.y - clipMin.y || max.y < clipMax.y) dy = clipMax.y - max.y;
-			else if (min.y > clipMin.y) dy = clipMin.y - min.y;
-		}
-		if (dx == 0f && dy == 0f) return false;
-		Vector3 delta = new Vector3(dx, dy, 0f);
+		if (max.x - min.x <= clipMax.x - clipMin.x || min.x > clipMin.x) dx = clipMin.x - min.x;
+		else if (max.x < clipMax.x) dx = clipMax.x - max.x;
+		if (dx == 0f) return false;
+		Vector3 delta = new Vector3(dx, 0f, 0f);
 		if (instant) {
 			StopSpring();
 			MoveRelative(delta);

@@ -1,6 +1,6 @@
 // Stand-in of NGUI's tweens (UITweener, TweenPosition, TweenScale, TweenRotation, TweenAlpha,
 // TweenColor): a small working replacement written from the game's callers. An enabled tween moves
-// its factor each frame (unscaled time when ignoreTimeScale), after its delay, through its curve,
+// its factor each frame (unscaled time), after its delay, through its curve,
 // and applies the value to its transform or widget; a Once tween disables itself at its end and
 // runs onFinished.
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ public abstract class UITweener : MonoBehaviour {
 
 	public Style style = Style.Once;
 	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
-	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
@@ -25,19 +24,8 @@ public abstract class UITweener : MonoBehaviour {
 	bool mStarted;
 	float mDelayLeft;
 
-	/// <summary>
-	/// Where the tween is, 0 (from) to 1 (to), before the curve.
-	/// </summary>
-	public float tweenFactor {
-		get { return mFactor; }
-		set {
-			mFactor = Clamp01(value);
-			Sample(mFactor, false);
-		}
-	}
-
 	protected virtual void Update() {
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		float delta = Time.unscaledDeltaTime;
 		if (!mStarted) {
 			mStarted = true;
 			mDelayLeft = delay;
@@ -111,9 +99,6 @@ public abstract class UITweener : MonoBehaviour {
 		EventDelegate.Remove(onFinished, del);
 	}
 
-	public virtual void SetEndToCurrentValue() {
-	}
-
 	void Sample(float factor, bool isFinished) {
 		float value = Clamp01(factor);
 		if (animationCurve != null) value = animationCurve.Evaluate(value);
@@ -148,7 +133,7 @@ public class TweenScale : UITweener {
 		transform.localScale = Lerp(from, to, factor);
 	}
 
-	public override void SetEndToCurrentValue() {
+	public void SetEndToCurrentValue() {
 		to = transform.localScale;
 	}
 }

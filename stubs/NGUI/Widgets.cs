@@ -52,16 +52,15 @@ public abstract class UIRect : MonoBehaviour {
 }
 
 public class UIWidget : UIRect {
+	// the value is the pivot's cell in a 3 by 3 grid, row by row from the top left (see PivotOffset)
 	public enum Pivot {
-		TopLeft,
-		Top,
-		TopRight,
-		Left,
-		Center,
-		Right,
-		BottomLeft,
-		Bottom,
-		BottomRight,
+		TopLeft = 0,
+		TopRight = 2,
+		Left = 3,
+		Center = 4,
+		Right = 5,
+		BottomLeft = 6,
+		BottomRight = 8,
 	}
 
 	Color mColor = Color.white;
@@ -195,8 +194,6 @@ public abstract class UIBasicSprite : UIWidget {
 	public enum Flip {
 		Nothing,
 		Horizontally,
-		Vertically,
-		Both,
 	}
 
 	float mFillAmount = 1f;
@@ -235,20 +232,17 @@ public class UI2DSprite : UIBasicSprite {
 }
 
 /// <summary>
-/// Steps the UI2DSprite on its object through `frames` at framesPerSecond while enabled; a
-/// non-looping animation disables itself on its last frame.
+/// Steps the UI2DSprite on its object through `frames` at framesPerSecond (unscaled time) while
+/// enabled, starting over after the last frame.
 /// </summary>
 public class UI2DSpriteAnimation : MonoBehaviour {
 	public int framesPerSecond = 30;
-	public bool ignoreTimeScale = true;
-	public bool loop = true;
 	public Sprite[] frames;
 
 	int mIndex;
 	float mUpdate;
 
 	public void Play() {
-		if (!loop && frames != null && mIndex >= frames.Length - 1) mIndex = 0;
 		enabled = true;
 		ShowFrame();
 	}
@@ -261,16 +255,11 @@ public class UI2DSpriteAnimation : MonoBehaviour {
 
 	void Update() {
 		if (frames == null || frames.Length < 2 || framesPerSecond <= 0) return;
-		mUpdate += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		mUpdate += Time.unscaledDeltaTime;
 		float frameTime = 1f / framesPerSecond;
 		while (mUpdate >= frameTime) {
 			mUpdate -= frameTime;
-			if (mIndex + 1 < frames.Length) mIndex++;
-			else if (loop) mIndex = 0;
-			else {
-				enabled = false;
-				break;
-			}
+			mIndex = mIndex + 1 < frames.Length ? mIndex + 1 : 0;
 		}
 		ShowFrame();
 	}

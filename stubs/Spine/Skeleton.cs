@@ -3,23 +3,14 @@
 // SkeletonData, which holds no skins since there are no skeleton assets. The game drives unit
 // animations through UnityEngine.Animator and subscribes to no Spine animation events, so the
 // animation state is a type only.
-using System.Collections.Generic;
-
 namespace Spine {
 	public class Skin {
-		public string Name { get; }
-
-		public Skin(string name) {
-			Name = name;
-		}
 	}
 
 	public class SkeletonData {
-		internal readonly List<Skin> skins = new List<Skin>();
-
-		/// <summary>Null when no skin has that name.</summary>
+		/// <summary>Null: with no skeleton assets, no skin has that name.</summary>
 		public Skin FindSkin(string skinName) {
-			return skins.Find(s => s.Name == skinName);
+			return null;
 		}
 	}
 

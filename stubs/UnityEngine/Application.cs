@@ -4,9 +4,9 @@
 using System;
 
 namespace UnityEngine {
-	public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-	public enum SystemLanguage { Arabic = 1, Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Russian = 30, Spanish = 34 }
+	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { English }   // the one language whose file ships (src/Resources/Language.en.txt)
 
 	public static class Application {
 		internal static string persistentDataPathValue = ".";
@@ -63,8 +63,8 @@ namespace UnityEngine {
 		internal const int height = 1280;
 	}
 
-	public enum KeyCode { Escape = 27 }
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum KeyCode { Escape }
+	public enum TouchPhase { Began, Stationary, Ended }
 
 	public struct Touch {
 		public Vector2 position { get; }
@@ -78,6 +78,6 @@ namespace UnityEngine {
 		public static bool anyKeyDown { get { return down != null; } }
 		public static int touchCount { get { return 0; } }
 		public static bool GetKeyDown(KeyCode key) { return down == key; }
-		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+		public static Touch GetTouch(int index) { throw new ArgumentException("There are no touches here (touchCount is 0)."); }
 	}
 }

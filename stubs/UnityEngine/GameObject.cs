@@ -9,7 +9,6 @@ namespace UnityEngine {
 		internal bool activeSelfValue = true;
 		internal bool keep;   // DontDestroyOnLoad (on a root)
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool unused) {
 			this.name = name;

@@ -36,16 +36,15 @@ namespace UnityEngine {
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 
-	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	public struct AnimatorStateInfo { }
 
 	public sealed class Animator : Behaviour {
 		[NonSerialized] readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
-		internal string state;
 		public float speed { get; set; } = 1f;
 		public AnimatorUpdateMode updateMode { get; set; }
-		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
+		public void Play(string stateName, int layer, float normalizedTime) { }   // no animation runs here
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public int GetInteger(string name) { float v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
@@ -83,7 +82,7 @@ namespace UnityEngine {
 	public class Collider2D : Behaviour { }
 
 	public class Collision2D {
-		public Collider2D collider { get; internal set; }
+		public Collider2D collider { get; }
 	}
 
 	public sealed class Rigidbody2D : Component {

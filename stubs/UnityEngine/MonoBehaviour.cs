@@ -10,7 +10,7 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			if (routine == null) return null;
 			if (destroyed || !owner.activeInHierarchy) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("No coroutine started on '" + name + "': its game object is inactive or destroyed");
 				return null;
 			}
 			return Engine.StartCoroutine(this, routine);

@@ -57,7 +57,7 @@ namespace UnityEngine {
 		public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null, false); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object {
-			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+			if (original == null) throw new ArgumentException("Instantiate was given no object to copy");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
 			if (source == null) return (T)((Object)original).MemberwiseClone();
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);

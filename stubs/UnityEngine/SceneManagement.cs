@@ -1,8 +1,6 @@
 // Stand-in of the Unity engine (UnityEngine.SceneManagement): there are no scene assets, so loading a
 // scene destroys the objects of the loaded one (except DontDestroyOnLoad ones) at the end of the
-// frame, makes the new scene active and raises sceneLoaded; the new scene holds what code creates.
-using System;
-
+// frame and makes the new scene active; the new scene holds what code creates.
 namespace UnityEngine.SceneManagement {
 	public struct Scene {
 		readonly string sceneName;
@@ -10,14 +8,10 @@ namespace UnityEngine.SceneManagement {
 		public string name { get { return sceneName; } }
 	}
 
-	public enum LoadSceneMode { Single = 0, Additive = 1 }
-
 	public static class SceneManager {
 		static Scene active = new Scene("Main");
 		static string loading;
 		static AsyncOperation operation;
-
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
 		public static Scene GetActiveScene() { return active; }
 
@@ -42,11 +36,9 @@ namespace UnityEngine.SceneManagement {
 			foreach (GameObject go in Engine.objects.ToArray())
 				if (go.transform.parentValue == null && !go.keep) Engine.DestroyNow(go);
 			if (op != null) op.done = true;
-			if (sceneLoaded != null) sceneLoaded(active, LoadSceneMode.Single);
 		}
 
 		internal static void Reset() {
-			sceneLoaded = null;
 			active = new Scene("Main");
 			loading = null;
 			operation = null;
