@@ -26,7 +26,7 @@ public class BoardPartItem : Item {
 			if(mode == ItemMode.Event) {
 				BoardPartItem item = Copy() as BoardPartItem;
 				item.currCount = currCount;
-				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item));
+				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item, true));
 				return true;
 			} else {
 				if(ItemManager.instance.AddItem(this)) {

@@ -89,9 +89,9 @@ public class Chest : Item {
 					Chest chest = CreateNewChest();
 					if(ItemManager.instance.chestGoToMail) {
 						if(mode == ItemMode.Shop) {
-							ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("PurchasedInShop"), chest));
+							ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("PurchasedInShop"), chest, true));
 						} else if(mode == ItemMode.Event) {
-							ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), chest));
+							ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), chest, true));
 						}
 					} else {
 						MainUIManager.realInstance.OpenChestOpenPopup(chest, UIMainMenu.instance.selectedMenu);

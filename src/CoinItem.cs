@@ -136,7 +136,7 @@ public class CoinItem : Item {
 			if(mode == ItemMode.Event) {
 				CoinItem item = Copy() as CoinItem;
 				item.currCount = currCount;
-				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item));
+				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item, true));
 				return true;
 			} else {
 				// A random coin whose draw found nothing makes this fail and return false.

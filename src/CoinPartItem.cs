@@ -36,7 +36,7 @@ public class CoinPartItem : Item {
 			if(mode == ItemMode.Event) {
 				CoinPartItem item = Copy() as CoinPartItem;
 				item.currCount = currCount;
-				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item));
+				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item, true));
 				return true;
 			} else {
 				if(ItemManager.instance.AddItem(this)) {

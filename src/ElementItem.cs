@@ -38,7 +38,7 @@ public class ElementItem : Item {
 			if(mode == ItemMode.Event) {
 				ElementItem item = Copy() as ElementItem;
 				item.currCount = currCount;
-				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item));
+				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item, true));
 				return true;
 			} else {
 				if(ItemManager.instance.AddItem(this)) {

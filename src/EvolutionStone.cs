@@ -33,7 +33,7 @@ public class EvolutionStone : Item {
 			if(mode == ItemMode.Event) {
 				EvolutionStone item = Copy() as EvolutionStone;
 				item.currCount = currCount;
-				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item));
+				ItemManager.instance.AddMail(new Mail(LocalizationManager.instance.GetText("DailyEventItem"), item, true));
 				return true;
 			} else {
 				if(ItemManager.instance.AddItem(this)) {

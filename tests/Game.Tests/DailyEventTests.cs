@@ -71,4 +71,19 @@ public class DailyEventTests {
 			Directory.Delete(dir, true);
 		}
 	}
+	[Fact]
+	public void EventRewardsOfEveryKindArriveInTheMailbox() {
+		using (GameHarness game = GameHarness.Launch()) {
+			LobbyLayout.Open();
+			int mails = Mails().Count;
+			ItemManager.instance.chestGoToMail = true;
+			foreach (string itemNo in new[] { "BronzeCoin", "Item0101", "Item0201", "Item0300", "Item0501", "ChestNone0" }) {
+				Item item = Item.Create(itemNo, 1);
+				item.mode = ItemMode.Event;
+				Assert.True(item.ApplyItem());
+				Assert.Equal(++mails, Mails().Count);
+				Assert.Equal(itemNo, Mails()[mails - 1].rewardNo);
+			}
+		}
+	}
 }
