@@ -101,13 +101,12 @@ public class CoinManager : MonoBehaviour {
 	/// <summary>
 	/// Extra coins are the copies of a unit coin beyond the one kept.
 	/// </summary>
+	private static bool HasExtra(Coin coin) {
+		return coin.kind == CoinKind.Unit && coin.haveCount > 1;
+	}
+
 	public bool HasExtraCoins() {
-		List<Coin> coins = DataManager.instance.GetCoinAll();
-		for (int i = 0; i < coins.Count; i++) {
-			if (coins[i].kind == CoinKind.Unit && coins[i].haveCount > 1)
-				return true;
-		}
-		return false;
+		return DataManager.instance.GetCoinAll().Exists(HasExtra);
 	}
 
 	/// <summary>
@@ -117,7 +116,7 @@ public class CoinManager : MonoBehaviour {
 		List<Item> items = new List<Item>();
 		List<Coin> coins = DataManager.instance.GetCoinAll();
 		for (int i = 0; i < coins.Count; i++) {
-			if (coins[i].kind == CoinKind.Unit && coins[i].haveCount > 1) {
+			if (HasExtra(coins[i])) {
 				List<Item> extracted = coins[i].Extract(coins[i].haveCount - 1, apply);
 				if (extracted != null)
 					items.AddRange(extracted);

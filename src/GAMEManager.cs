@@ -158,6 +158,14 @@ public class GAMEManager : MonoBehaviour {
 	private void CheckDatabase() {
 		if (!string.IsNullOrEmpty(serverVersion))
 			Debug.Log("[GAMEManager] server version " + serverVersion + ", app " + Application.version);
+		UpdateOrLogin();
+	}
+
+	/// <summary>
+	/// An empty database is created, an older one updated towards dbVersion; an up to date one
+	/// goes on to the login.
+	/// </summary>
+	private void UpdateOrLogin() {
 		if (string.IsNullOrEmpty(user.version)) {
 			Debug.Log("[GAMEManager] creating the database");
 			updatingFrom = string.Empty;
@@ -194,12 +202,7 @@ public class GAMEManager : MonoBehaviour {
 			return;
 		}
 		Debug.Log("[GAMEManager] database version " + user.version);
-		if (CompareVersion(user.version, dbVersion) < 0) {
-			updatingFrom = user.version;
-			dataMgr.UpdateVersion(user.version, dbVersion);
-			return;
-		}
-		LoginOrWait();
+		UpdateOrLogin();
 	}
 
 	/// <summary>

@@ -106,11 +106,14 @@ namespace UnityEngine {
 		// to objects of the cloned hierarchy point at their clones
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map) {
 			for (Type type = from.GetType(); type != null && type != typeof(Transform) && type != typeof(MonoBehaviour)
-					&& type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType) {
-				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-					f.SetValue(to, Remap(f.GetValue(from), map));
-				}
+					&& type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
+				CopyDeclaredFields(type, from, to, map);
+		}
+
+		static void CopyDeclaredFields(Type type, object from, object to, Dictionary<Object, Object> map) {
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+				f.SetValue(to, Remap(f.GetValue(from), map));
 			}
 		}
 
@@ -134,9 +137,7 @@ namespace UnityEngine {
 					&& value.GetType().Assembly != typeof(object).Assembly) {
 				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
 				for (Type type = value.GetType(); type != null && type != typeof(object); type = type.BaseType)
-					foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
-							f.SetValue(copy, Remap(f.GetValue(value), map));
+					CopyDeclaredFields(type, value, copy, map);
 				return copy;
 			}
 			return value;
