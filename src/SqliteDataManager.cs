@@ -3217,8 +3217,8 @@ public class SqliteDataManager : DataManager {
 				items.Add( evtItem );
 			}
 			if( prevItem != null ) {
-				// The final entry cleared yesterday means the cycle finished, so a new one starts.
-				if( prevItem.clearDate == DateTime.Today - (new TimeSpan( 1, 0, 0, 0 )) ) {
+				// The final entry cleared before today means the cycle finished, so a new one starts.
+				if( prevItem.clearDate != DateTime.MinValue && prevItem.clearDate < DateTime.Today ) {
 					checkDaily = true;
 				}
 			}

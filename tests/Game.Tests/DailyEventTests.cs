@@ -65,6 +65,14 @@ public class DailyEventTests {
 				Assert.Equal(DateTime.Today, StoredDay(1).clearDate);
 				Assert.Equal(DateTime.MinValue, StoredDay(2).clearDate);
 				Assert.Equal(3, Mails().Count);
+				for (int day = 1; day <= 7; ++day)
+					SetClearDate(day, DateTime.Today.AddDays(day - 9));
+			}
+			using (GameHarness game = GameHarness.Launch(true, dir)) {
+				LobbyLayout.Open(true).OpenDailyEventPopup();
+				Assert.Equal(DateTime.Today, StoredDay(1).clearDate);
+				Assert.Equal(DateTime.MinValue, StoredDay(7).clearDate);
+				Assert.Equal(4, Mails().Count);
 			}
 		}
 		finally {
