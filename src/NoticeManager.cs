@@ -31,7 +31,7 @@ public class NoticeManager : MonoBehaviour {
             if(_enableChestNotice != value) {
                 _enableChestNotice = value;
                 PlayerPrefs.SetInt("ChestNotice", _enableChestNotice ? 1 : 0);
-                if (value) AddChestNotices(ItemManager.instance.GetOwnedChests());
+                if (value) AddChestNotices(ItemManager.instance.GetOwnedChests(false));
                 else RemoveNoticesAll();
             }
         }

@@ -330,7 +330,7 @@ namespace GameServer
 				};
 				// The client resends a history row until it is acknowledged: keep each one once.
 				if (!state.payments.Any(o => o.userid == p.userid && o.invoiceno == p.invoiceno && o.gemamount == p.gemamount
-						&& o.lastdate == p.lastdate && o.lasttime == p.lasttime))
+						&& o.totalgemamount == p.totalgemamount && o.lastdate == p.lastdate && o.lasttime == p.lasttime))
 					state.payments.Add(p);
 				return Ok(new JsonObject { ["@result"] = 1 });
 			}

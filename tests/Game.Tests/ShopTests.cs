@@ -61,6 +61,10 @@ public class ShopTests {
 			var alarm = Assert.Single(Assets.SimpleAndroidNotifications.NotificationManager.Scheduled, n => n.Id == 0);
 			Assert.Equal(LocalizationManager.instance.GetText("FreeChestOpenMsg"), alarm.Message);
 			Assert.InRange(alarm.Time, DateTime.Now.AddHours(4).AddMinutes(-1), DateTime.Now.AddHours(4));
+			// The chest alarm turned off and on again (UISetting) brings the free chest's alert back.
+			NoticeManager.instance.enableChestNotice = false;
+			NoticeManager.instance.enableChestNotice = true;
+			Assert.Single(Assets.SimpleAndroidNotifications.NotificationManager.Scheduled, n => n.Id == 0);
 
 			// The new free chest is taken only when its time is over: no gems rush it.
 			EngineHost.Step();
@@ -100,11 +104,14 @@ public class ShopTests {
 			Assert.Equal("ChestFire2", ui.chestOpenPanel.chest.itemNo);
 			Assert.Null(ui.chestOpenPanel.slot);
 			Assert.Empty(ItemManager.instance.GetOwnedChests().FindAll(c => c.itemNo == "ChestFire2"));
-			// The pink gems spent are reported to the server; the local history is then cleared.
+			Offer(shop, "Shop0003").Select();
+			shop.itemDesc.Purchase();
+			Assert.Equal(pink - 60, User.instance.pinkGem.value);
+			// The pink gems spent are reported to the server, each spend once; the local history is then cleared.
 			Assert.True(EngineHost.RunUntil(() => DataManager.instance.GetGemHistories().Count == 0, 10f));
-			GameServer.ServerState.Payment payment = Assert.Single(game.server.state.payments);
-			Assert.Equal(User.instance.userId, payment.userid);
-			Assert.Equal("-30", payment.gemamount);
+			Assert.Equal(2, game.server.state.payments.Count);
+			Assert.All(game.server.state.payments, p => Assert.Equal(User.instance.userId, p.userid));
+			Assert.All(game.server.state.payments, p => Assert.Equal("-30", p.gemamount));
 		}
 	}
 
