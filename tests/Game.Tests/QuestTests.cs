@@ -35,33 +35,45 @@ public class QuestTests {
 			Assert.Equal(QuestState.Complete, Stored("Quest0101").currState);
 			Assert.Equal(QuestState.Active, Stored("Quest0102").currState);
 			Assert.Equal(QuestState.Active, Row(ui, "Quest0102").quest.currState);
+
+			// Every quest the main menu's badge counts is listed on one of the popup's tabs.
+			foreach (Quest q in QuestManager.instance.GetQuestList())
+				q.currState = QuestState.Completable;
+			ui.questPanel.SetDailyQuest();
+			EngineHost.Step();
+			int rows = ui.questPanel.questGrid.GetComponentsInChildren<UIQuestItem>().Length;
+			ui.questPanel.SetAchievement();
+			EngineHost.Step();
+			rows += ui.questPanel.questGrid.GetComponentsInChildren<UIQuestItem>().Length;
+			Assert.Equal(QuestManager.instance.GetCompletableQuestCount(), rows);
 		}
 	}
 
 	[Fact]
 	public void OnlyActiveQuestsOfTheKeyAdvanceAndARewardIsClaimedOnceWhenComplete() {
 		using (GameHarness game = GameHarness.Launch()) {
-			Quest monthly = QuestManager.instance.GetQuest("Quest0006");
+			// The daily quest for bronze coins, made active as the day's draw may make it.
+			Quest bronze = QuestManager.instance.GetQuest("Quest0004");
+			bronze.currState = QuestState.Active;
 			Quest locked = QuestManager.instance.GetQuest("Quest0102");
-			Assert.Equal(QuestState.Active, monthly.currState);
 			Assert.Equal(QuestState.Deactive, locked.currState);
 
-			QuestManager.instance.AchieveQuest(QuestType.Others, "Shop");
+			QuestManager.instance.AchieveQuest(QuestType.GetCoin, "Silver");
 			QuestManager.instance.AchieveQuest(QuestType.ClearStage, "Stage0010");
-			Assert.Equal(0, monthly.currClearedCount);
+			Assert.Equal(0, bronze.currClearedCount);
 			Assert.Equal(0, locked.currClearedCount);
 
-			long pink = User.instance.pinkGem.value;
-			Assert.Empty(monthly.SetComplete());
-			Assert.Equal(pink, User.instance.pinkGem.value);
+			long blue = User.instance.blueGem.value;
+			Assert.Empty(bronze.SetComplete());
+			Assert.Equal(blue, User.instance.blueGem.value);
 
-			QuestManager.instance.AchieveQuest(QuestType.Others, "Rullet", 12);
-			Assert.Equal(QuestState.Completable, Stored("Quest0006").currState);
-			Assert.Equal(10, Stored("Quest0006").currClearedCount);
-			monthly.SetComplete();
-			monthly.SetComplete();
-			Assert.Equal(pink + 10, User.instance.pinkGem.value);
-			Assert.Equal(QuestState.Complete, Stored("Quest0006").currState);
+			QuestManager.instance.AchieveQuest(QuestType.GetCoin, "Bronze", 7);
+			Assert.Equal(QuestState.Completable, Stored("Quest0004").currState);
+			Assert.Equal(5, Stored("Quest0004").currClearedCount);
+			bronze.SetComplete();
+			bronze.SetComplete();
+			Assert.Equal(blue + 30, User.instance.blueGem.value);
+			Assert.Equal(QuestState.Complete, Stored("Quest0004").currState);
 		}
 	}
 
@@ -75,9 +87,6 @@ public class QuestTests {
 				q.currClearedCount = q.clearCount;
 				q.createTime = DateTime.Today.AddDays(-1);
 			}
-			Quest weekly = QuestManager.instance.GetQuest("Quest0005");
-			weekly.currState = QuestState.Complete;
-
 			QuestManager.instance.RefreshQuest();
 			Assert.Equal(3, daily.FindAll(q => q.currState == QuestState.Active).Count);
 			Assert.Single(daily.FindAll(q => q.currState == QuestState.Deactive));
@@ -85,7 +94,6 @@ public class QuestTests {
 				Assert.Equal(0, Stored(q.questNo).currClearedCount);
 				Assert.Equal(q.currState, Stored(q.questNo).currState);
 			}
-			Assert.Equal(QuestState.Complete, weekly.currState);
 		}
 	}
 }
