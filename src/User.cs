@@ -350,7 +350,7 @@ public class User {
     /// userTotalScore goes through its setter, which refreshes the user UI.
     /// </summary>
     public void AddUserScore(int addScore) {
-		userScore += addScore;
         userTotalScore += addScore;
+		userScore += addScore;
     }
 }

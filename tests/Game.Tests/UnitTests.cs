@@ -34,8 +34,13 @@ public class UnitTests {
 	public void ANewCoinsUnitsAreListedAsNewUntilSelected() {
 		using (GameHarness game = GameHarness.Launch()) {
 			MainUIManager ui = LobbyLayout.Open();
+			int score = User.instance.userScore;
 			DataManager.instance.GetCoin("Coin0011").Add(1);
 			Assert.Equal(1, Stored("Level", "Unit011"));
+			// The coin's two new units are counted once, in the score and in the total the profile shows.
+			Assert.Equal(score + DataManager.instance.GetUnit("Unit011").GetBattleScore(1) + DataManager.instance.GetUnit("Unit012").GetBattleScore(1),
+				User.instance.userScore);
+			Assert.Equal(User.instance.userScore, User.instance.userTotalScore);
 			Assert.True(DataManager.instance.IsNew("Unit011"));
 
 			ui.ShowUnitListView();
