@@ -1,8 +1,9 @@
 // Stand-in (small working replacement) of SmartLocalization's LanguageManager: the text of each
 // localization key in the current language. A language's file ships in the game's Resources as the
 // text asset "Language.<code>" (src/Resources/Language.en.txt): "Key=Text" lines, the text taken
-// as written; a "[Category]" line makes the keys below it "Category.Key"; '#' starts a comment
-// line. English is the default language; a language with no file keeps the current one.
+// as written; '#' starts a comment line. A key asked for as "Category.Key" is found by the part
+// after its category (the first dot), as the file's keys stand without it. English is the
+// default language; a language with no file keeps the current one.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -29,23 +30,18 @@ namespace SmartLocalization {
 				return;
 			}
 			texts.Clear();
-			string category = string.Empty;
 			foreach (string raw in file.text.Split('\n')) {
 				string line = raw.TrimEnd('\r');
 				if (line.Length == 0 || line[0] == '#') continue;
-				if (line[0] == '[' && line[line.Length - 1] == ']') {
-					category = line.Substring(1, line.Length - 2) + ".";
-					continue;
-				}
 				int eq = line.IndexOf('=');
-				if (eq > 0) texts[category + line.Substring(0, eq)] = line.Substring(eq + 1);
+				if (eq > 0) texts[line.Substring(0, eq)] = line.Substring(eq + 1);
 			}
 		}
 
 		/// <summary>Null for a key the current language does not have.</summary>
 		public string GetTextValue(string key) {
 			string text;
-			return texts.TryGetValue(key, out text) ? text : null;
+			return texts.TryGetValue(key.Substring(key.IndexOf('.') + 1), out text) ? text : null;
 		}
 	}
 }
