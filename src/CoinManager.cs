@@ -39,11 +39,14 @@ public class CoinManager : MonoBehaviour {
 
 	/// <summary>
 	/// The deck of that board (null: the current one), Board.maxTotalUnitCoinCount coins with blank
-	/// coins in empty slots; the legend coin is last.
+	/// coins in empty slots; the legend coin is last. A board that is not one of the player's (an
+	/// opponent's, from the server) gives its own deck.
 	/// </summary>
 	public Coin[] GetDeckUnitCoins(Board board) {
 		if (tutorialCoins != null && (board == null || board == Board.currBoard))
 			return tutorialCoins;
+		if (board != null && !GetBoardsAll().Contains(board))
+			return board.unitDeck;
 		return DataManager.instance.GetDeckUnitCoins(board);
 	}
 

@@ -137,11 +137,14 @@ public class DungeonTests {
 	}
 
 	/// <summary>
-	/// The deck uploaded and an opponent matched (no one else has a deck: a copy of the player's),
+	/// The deck uploaded and an opponent matched (another player, whose deck holds other coins),
 	/// then the match started as the PvP zone starts it, and its scene laid out.
 	/// </summary>
 	static StageSimulationManager StartPvP(GameHarness game, out GameServer.ServerState.PvpMatch match) {
 		LobbyLayout.Open();
+		Board rivalBoard = DataManager.instance.CreateBoard("Board00");
+		rivalBoard.InitDeck(new[] { DataManager.instance.GetCoin("Coin0003"), DataManager.instance.GetCoin("Coin0004"), new Coin(), new Coin(), new Coin() });
+		PvPTests.Rival(game, JsonTransfer.GetJsonDeckData(rivalBoard));
 		PvPInfo info = PvPManager.instance.GetPvPInfo();
 		ServerScreens.WaitReply(done => NetworkManager.instance.UpdateMyDeck(() => NetworkManager.instance.MatchDeck(info, done)));
 		PvPManager.instance.StartCurrentPvP();
@@ -156,6 +159,9 @@ public class DungeonTests {
 		});
 		Assert.True(EngineHost.RunUntil(() => stage.currState == StageState.Play, 10f));
 		Assert.Equal(info.opponentUser.nickName, stage.userInfos[1].userName.text);
+		// The rival's board fields the rival's coins.
+		Assert.Equal("Coin0003", BoardEnemyController.bInstance.enemyBoard.unitSlots[0].GetCoinInfo().coinNo);
+		Assert.Equal("Coin0004", BoardEnemyController.bInstance.enemyBoard.unitSlots[1].GetCoinInfo().coinNo);
 		return stage;
 	}
 

@@ -49,8 +49,8 @@ public class PvPTests {
 		return pvp;
 	}
 
-	// Another player who uploaded a deck (the player's own, as sent).
-	static GameServer.ServerState.User Rival(GameHarness game, string deck) {
+	// Another player who uploaded a deck.
+	internal static GameServer.ServerState.User Rival(GameHarness game, string deck) {
 		GameServer.ServerState.User rival = new GameServer.ServerState.User {
 			userid = "900", nickname = "Rival", pvpDeck = deck, boardPower = 10
 		};
