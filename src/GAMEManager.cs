@@ -342,6 +342,7 @@ public class GAMEManager : MonoBehaviour {
 	public void OnStartRaid() {
 		uiMgr.FinishLoading();
 		pvpMgr.currRaidCount++;
+		user.raidLastScore = 0;
 		user.SetClearStage(PvPManager.raidRegion, pvpMgr.currRaidCount);
 		Debug.Log("[GAMEManager] raid " + currDungeon.stageNo + ", attempt " + pvpMgr.currRaidCount);
 		SceneManager.LoadScene(StageManager.raidSceneName);

@@ -193,17 +193,26 @@ public class DungeonTests {
 		}
 	}
 
+	/// <summary>
+	/// A raid started from the lobby's raid popup and its scene laid out; the raid boss's prefab is
+	/// undead, as its score runs past its life.
+	/// </summary>
+	static StageRaidManager StartRaid() {
+		UIRaidPopup raid = LobbyLayout.Screen<UIRaidPopup>(LobbyLayout.Open().transform);
+		raid.raidStage = DataManager.instance.GetStage("Stage2101");
+		raid.StartRaid();
+		Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "RaidStage", 20f));
+		StageRaidManager stage = StageScene.Open<StageRaidManager>(s => StageScene.UnitPrefab<UIMultiBossUnit>("Unit301").isUndead = true);
+		Assert.True(EngineHost.RunUntil(() => stage.currState == StageState.Play, 10f));
+		return stage;
+	}
+
 	[Fact]
 	public void ARaidPlacesThePortalScoresTheBossDamageAndSendsTheScoreWhenGivenUp() {
 		using (GameHarness game = GameHarness.Launch()) {
-			UIRaidPopup raid = LobbyLayout.Screen<UIRaidPopup>(LobbyLayout.Open().transform);
-			raid.raidStage = DataManager.instance.GetStage("Stage2101");
-			raid.StartRaid();
-			Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "RaidStage", 20f));
+			StageRaidManager stage = StartRaid();
 			Assert.Equal(1, StageScene.ClearOrder("Region2100"));
 			GameServer.ServerState.RaidRun run = game.server.state.raidRuns.Single();
-			StageRaidManager stage = StageScene.Open<StageRaidManager>(s => StageScene.UnitPrefab<UIMultiBossUnit>("Unit301"));
-			Assert.True(EngineHost.RunUntil(() => stage.currState == StageState.Play, 10f));
 
 			// Time waits until the player puts the portal on the map; its row is always the middle.
 			Assert.True(UIBattleMap.instance.enableSelection);
@@ -214,15 +223,28 @@ public class DungeonTests {
 			Assert.Equal("30", stage.relocateLabel.text);
 			Assert.True(EngineHost.RunUntil(() => Time.timeScale == 1f, 5f));
 
-			// The boss's damage is the score; giving up ends the raid as done, and the score is sent.
-			StageScene.Boss(Team.Enemy).SetDamage(null, 500, ElementType.None, 0f, false);
+			// The boss's damage is the score; at a first life's worth it casts its phase magic and
+			// comes back at level 2. Giving up ends the raid as done, and the score is sent.
+			UIMultiBossUnit boss = (UIMultiBossUnit)StageScene.Boss(Team.Enemy);
+			boss.SetDamage(null, 500, ElementType.None, 0f, false);
 			Assert.Equal(500, User.instance.raidLastScore);
 			Assert.Equal("500", stage.scoreLabel.text);
+			boss.SetDamage(null, 1500, ElementType.None, 0f, false);
+			Assert.Equal(1, boss.currPhaseNo);
+			Assert.True(EngineHost.RunUntil(() => boss.level == 2, 20f));
 			stage.GiveUpStage();
 			Assert.Equal(StageState.Success, stage.currState);
 			Assert.True(EngineHost.RunUntil(() => StageUIManager.realInstance.finishPanel.isOpened, 20f));
-			Assert.Equal(500, run.score);
-			Assert.Equal(500, game.server.state.users[User.instance.userId].raidWeekScore);
+			Assert.Equal(2000, run.score);
+			Assert.Equal(2000, game.server.state.users[User.instance.userId].raidWeekScore);
+
+			// A new raid given up before the boss is hit scores 0.
+			SceneManager.LoadScene("Main");
+			EngineHost.Step();
+			stage = StartRaid();
+			stage.GiveUpStage();
+			Assert.True(EngineHost.RunUntil(() => StageUIManager.realInstance.finishPanel.isOpened, 20f));
+			Assert.Equal(0, game.server.state.raidRuns[1].score);
 		}
 	}
 }

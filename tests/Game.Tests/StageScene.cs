@@ -164,7 +164,12 @@ internal static class StageScene {
 		foreach (string bar in new[] { "LifeBar", "LegendLifeBar", "EnemyLifeBar", "EnemyBossLifeBar", "PVPLifeBar", "PVPLegendLifeBar" })
 			others.Add(Gauge(Prefab<UIHealthBar>(bar)).gameObject);
 		objects.prefOthers = others.ToArray();
-		objects.prefEffects = objects.prefConditions = objects.prefMagics = objects.prefProjectiles = new GameObject[0];
+		// The raid bosses' phase magic, with the condition and the effect it makes.
+		objects.prefMagics = new[] { Prefab<UIBalrogRage>("BalrogRage", m => m.attackEffectName = "RageTarget").gameObject };
+		objects.prefConditions = new[] { Prefab<UIBuff>("Invincibility", b => b.condType = UnitCondition.Invincibility).gameObject };
+		objects.prefEffects = new[] { Prefab<UITargetEffect>("RageTarget").gameObject,
+			Prefab<UIParabolaMove>("ValueEffect", m => m.gameObject.AddComponent<UILabel>()).gameObject };
+		objects.prefProjectiles = new GameObject[0];
 	}
 
 	static T Coin<T>() where T : UIUnitCoin {
@@ -175,11 +180,15 @@ internal static class StageScene {
 	}
 
 	/// <summary>
-	/// The unit prefab of that object id, with its animated body (a mode's own kind of unit
+	/// The unit prefab of that object id, with its animated Spine body (a mode's own kind of unit
 	/// replaces the default one).
 	/// </summary>
 	public static T UnitPrefab<T>(string name) where T : UIUnit {
-		T unit = Prefab<T>(name, u => LobbyLayout.Child<Animator>(u.transform).gameObject.AddComponent<MeshRenderer>());
+		T unit = Prefab<T>(name, u => {
+			GameObject body = LobbyLayout.Child<Animator>(u.transform).gameObject;
+			body.AddComponent<MeshRenderer>();
+			body.AddComponent<Spine.Unity.SkeletonAnimator>();
+		});
 		List<GameObject> units = new List<GameObject>(ObjectManager.instance.prefUnits);
 		units.RemoveAll(u => u.name == name);
 		units.Add(unit.gameObject);
