@@ -8,7 +8,7 @@ public class UISummonMission : UIMission {
 
 	/// <summary>
 	/// Picks bronzeCount, silverCount and goldCount distinct deck units of each rank at random. A
-	/// rank with fewer deck units than its count throws when its list runs out.
+	/// rank with fewer deck units than its count asks for as many as there are.
 	/// </summary>
 	public override bool InitRequirements() {
 		buffLabel.text = reward.name;
@@ -36,19 +36,19 @@ public class UISummonMission : UIMission {
 			}
 		}
 
-		for(int i=0; i<bronzeCount; ++i) {
+		for(int i=0; i<bronzeCount && bronzeList.Count > 0; ++i) {
 			int idx = Random.Range(0, bronzeList.Count);
 			unitRequirements.Add(bronzeList[idx]);
 			unitGrid.AddUnit(bronzeList[idx], prefReqUnit);
 			bronzeList.RemoveAt(idx);
 		}
-		for(int i=0; i<silverCount; ++i) {
+		for(int i=0; i<silverCount && silverList.Count > 0; ++i) {
 			int idx = Random.Range(0, silverList.Count);
 			unitRequirements.Add(silverList[idx]);
 			unitGrid.AddUnit(silverList[idx], prefReqUnit);
 			silverList.RemoveAt(idx);
 		}
-		for(int i=0; i<goldCount; ++i) {
+		for(int i=0; i<goldCount && goldList.Count > 0; ++i) {
 			int idx = Random.Range(0, goldList.Count);
 			unitRequirements.Add(goldList[idx]);
 			unitGrid.AddUnit(goldList[idx], prefReqUnit);

@@ -91,7 +91,11 @@ public class StageTests {
 	[Fact]
 	public void APausedStageStandsStillAndAGivenUpOneIsLeftUncleared() {
 		using (GameHarness game = GameHarness.Launch()) {
+			// An emptied deck: its mission asks for no bronze unit, and the first wave comes in.
+			CoinManager.instance.ReplaceCoin(null, 0, null);
+			CoinManager.instance.ReplaceCoin(null, 1, null);
 			StageNormalManager stage = Play(LobbyLayout.Open(), "Stage0001");
+			Assert.NotEmpty(Monsters());
 			StageUIManager ui = StageUIManager.realInstance;
 
 			// The back key in play opens the settings, which pause; closing the popup resumes.
