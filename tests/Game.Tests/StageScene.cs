@@ -62,6 +62,7 @@ internal static class StageScene {
 		ui.settingPanel = LobbyLayout.Screen<UISetting>(uiObject.transform);
 		ui.leftHealthBar = Gauge(LobbyLayout.Child<UIHealthBar>(uiObject.transform));
 		ui.rightHealthBar = Gauge(LobbyLayout.Child<UIHealthBar>(uiObject.transform));
+		ui.skillCut = LobbyLayout.Child<UISkillCut>(uiObject.transform);
 		LobbyLayout.Fill(ui);
 		ui.currBackground = null;
 		ui.prefMsgPopup = ui.prefOKPopup = ui.prefAlert = Prefab<UIMessagePopup>("Popup", p => p.uiLevel = 5).gameObject;
@@ -164,11 +165,13 @@ internal static class StageScene {
 		foreach (string bar in new[] { "LifeBar", "LegendLifeBar", "EnemyLifeBar", "EnemyBossLifeBar", "PVPLifeBar", "PVPLegendLifeBar" })
 			others.Add(Gauge(Prefab<UIHealthBar>(bar)).gameObject);
 		objects.prefOthers = others.ToArray();
-		// The raid bosses' phase magic, with the condition and the effect it makes.
-		objects.prefMagics = new[] { Prefab<UIBalrogRage>("BalrogRage", m => m.attackEffectName = "RageTarget").gameObject };
-		objects.prefConditions = new[] { Prefab<UIBuff>("Invincibility", b => b.condType = UnitCondition.Invincibility).gameObject };
+		// The legend units' magics; the raid bosses' phase magic, with the condition and the effect it makes.
+		objects.prefMagics = new[] { Prefab<UIMagic>("FireMagic").gameObject, Prefab<UIMagic>("IceMagic").gameObject,
+			Prefab<UIBalrogRage>("BalrogRage", m => m.attackEffectName = "RageTarget").gameObject };
+		objects.prefConditions = new[] { Prefab<UIBuff>("Invincibility", b => b.condType = UnitCondition.Invincibility).gameObject,
+			Prefab<UIBuff>("DamageUp", b => b.condType = UnitCondition.DamageUp).gameObject };
 		objects.prefEffects = new[] { Prefab<UITargetEffect>("RageTarget").gameObject,
-			Prefab<UIParabolaMove>("ValueEffect", m => m.gameObject.AddComponent<UILabel>()).gameObject };
+			Prefab<UIParabolaMove>("ValueEffect", m => m.gameObject.AddComponent<UILabel>()).gameObject, Prefab<UILabel>("LevelUpMsg").gameObject };
 		objects.prefProjectiles = new GameObject[0];
 	}
 
@@ -200,8 +203,10 @@ internal static class StageScene {
 		return Prefab<UIBoard>(name, b => {
 			b.manaBar = Gauge(LobbyLayout.Child<UIGaugeBar>(b.transform));
 			b.unitSlots = new UICoinSlot[global::Board.maxUnitCoinCount];
-			for (int i = 0; i < b.unitSlots.Length; i++)
+			for (int i = 0; i < b.unitSlots.Length; i++) {
 				b.unitSlots[i] = LobbyLayout.Child<UIUnitCoinSlot>(b.transform);
+				b.unitSlots[i].gaugeLine = LobbyLayout.Child<UI2DSpriteAnimation>(b.unitSlots[i].transform).gameObject;
+			}
 			b.legendSlot = LobbyLayout.Child<UIUnitCoinSlot>(b.transform);
 			b.magicSlots = new UICoinSlot[2];
 			for (int i = 0; i < b.magicSlots.Length; i++)

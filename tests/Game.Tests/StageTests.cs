@@ -165,6 +165,10 @@ public class StageTests {
 				t.finalScene = LobbyLayout.Screen<UIScene>(t.transform);
 				t.stageFader = LobbyLayout.Screen<UIPopupWindow>(t.transform);
 				t.tutorialCoinIds = new[] { "Coin0001", "Coin0002", "Coin0003", "Coin0004", "Coin0031" };
+				foreach (string unit in new[] { "Unit001", "Unit002", "Unit003", "Unit004" })
+					StageScene.UnitPrefab<UIUnit>(unit);
+				StageScene.UnitPrefab<UILegendUnit>("Unit031");
+				StageScene.UnitPrefab<UILegendUnit>("Unit032");
 			});
 			Assert.Equal("TutorialStage", SceneManager.GetActiveScene().name);
 			Assert.True(tutorial.firstScene.isOpened);
@@ -178,6 +182,10 @@ public class StageTests {
 			Assert.False(UnitManager.instance.GetBossUnit(Team.Enemy).isAttackable);
 			tutorial.DefeatTeam(Team.Ally);
 			Assert.Equal(StageState.Play, tutorial.currState);
+			// Untouched, the script's four taps fill the legend gauge for the legend unit it
+			// places, and the battle goes on to its end.
+			Assert.True(EngineHost.RunUntil(() => UIBoard.instance.legendSlot.isEmpty == false, 60f, 0.1f));
+			Assert.True(EngineHost.RunUntil(() => tutorial.currState == StageState.Failure, 120f, 0.1f));
 
 			// Giving up the intro battle quits the game (the stand-in keeps running the frames).
 			tutorial.GiveUpStage();
