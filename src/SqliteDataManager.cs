@@ -618,9 +618,8 @@ public class SqliteDataManager : DataManager {
 				int j = 0;
 				while( existFramesInColumn > 0 ) {
 					existFramesInColumn = 0;
-					// A line shorter than j keeps its value from the previous column, or the
-					// previous frame, instead of clearing it. That stale id can be written
-					// together with another line's unit.
+					// A line shorter than j writes no unit in this column.
+					firstLineUnit = secondLineUnit = thirdLineUnit = string.Empty;
 					if( stage.unitFrameList[i].firstLineUnitIds.Count > j ) {
 						firstLineUnit = stage.unitFrameList[i].firstLineUnitIds[j];
 						if( !string.IsNullOrEmpty( firstLineUnit ) )	++existFramesInColumn;

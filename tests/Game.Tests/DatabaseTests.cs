@@ -77,6 +77,25 @@ public class DatabaseTests {
 	}
 
 	[Fact]
+	public void SavedStageFramesHoldOnlyWhatEachLaneHolds() {
+		using (GameHarness game = GameHarness.Launch(false)) {
+			Stage stage = DataManager.instance.GetStage("Stage0002");
+			stage.unitFrameList = new List<StageFrame> {
+				new StageFrame { frameTime = 3f, firstLineUnitIds = new List<string> { "Unit202", "Unit201" },
+					secondLineUnitIds = new List<string> { "Unit204" }, thirdLineUnitIds = new List<string>() },
+				new StageFrame { frameTime = 8f, firstLineUnitIds = new List<string>(),
+					secondLineUnitIds = new List<string>(), thirdLineUnitIds = new List<string> { "Unit203" } }
+			};
+			DataManager.instance.UpdateStage(stage);
+			Stage saved = DataManager.instance.GetStage("Stage0002");
+			Assert.Equal(new[] { "Unit202", "Unit201" }, saved.unitFrameList[0].firstLineUnitIds);
+			Assert.Equal(new[] { "Unit204", "" }, saved.unitFrameList[0].secondLineUnitIds);
+			Assert.Equal(new[] { "" }, saved.unitFrameList[1].firstLineUnitIds);
+			Assert.Equal(new[] { "Unit203" }, saved.unitFrameList[1].thirdLineUnitIds);
+		}
+	}
+
+	[Fact]
 	public void AnUpdateWithNoScriptLeavesTheVersionEmpty() {
 		using (GameHarness game = GameHarness.Launch(false)) {
 			bool done = false;
