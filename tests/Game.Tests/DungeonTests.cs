@@ -194,15 +194,14 @@ public class DungeonTests {
 	}
 
 	/// <summary>
-	/// A raid started from the lobby's raid popup and its scene laid out; the raid boss's prefab is
-	/// undead, as its score runs past its life.
+	/// A raid started from the lobby's raid popup and its scene laid out.
 	/// </summary>
 	static StageRaidManager StartRaid() {
 		UIRaidPopup raid = LobbyLayout.Screen<UIRaidPopup>(LobbyLayout.Open().transform);
 		raid.raidStage = DataManager.instance.GetStage("Stage2101");
 		raid.StartRaid();
 		Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "RaidStage", 20f));
-		StageRaidManager stage = StageScene.Open<StageRaidManager>(s => StageScene.UnitPrefab<UIMultiBossUnit>("Unit301").isUndead = true);
+		StageRaidManager stage = StageScene.Open<StageRaidManager>();
 		Assert.True(EngineHost.RunUntil(() => stage.currState == StageState.Play, 10f));
 		return stage;
 	}
@@ -223,20 +222,38 @@ public class DungeonTests {
 			Assert.Equal("30", stage.relocateLabel.text);
 			Assert.True(EngineHost.RunUntil(() => Time.timeScale == 1f, 5f));
 
-			// The boss's damage is the score; at a first life's worth it casts its phase magic and
-			// comes back at level 2. Giving up ends the raid as done, and the score is sent.
+			// The boss's damage is the score, an arm's too. A broken arm shows on the boss's skin after
+			// its damaged wait; at a first life's worth of body damage the boss casts its rage, comes
+			// back at level 2 with both arms, and its breath goes on.
 			UIMultiBossUnit boss = (UIMultiBossUnit)StageScene.Boss(Team.Enemy);
-			boss.SetDamage(null, 500, ElementType.None, 0f, false);
-			Assert.Equal(500, User.instance.raidLastScore);
-			Assert.Equal("500", stage.scoreLabel.text);
-			boss.SetDamage(null, 1500, ElementType.None, 0f, false);
-			Assert.Equal(1, boss.currPhaseNo);
-			Assert.True(EngineHost.RunUntil(() => boss.level == 2, 20f));
+			UIMagic breath = boss.activedMagics[1];
+			Assert.Equal(new[] { "Unit319", "Unit319" }, boss.subUnits.Select(a => a.unitInfo.no));
+			string errors = GameHarness.Logged(() => {
+				boss.SetDamage(null, 500, ElementType.None, 0f, false);
+				Assert.Equal(500, User.instance.raidLastScore);
+				Assert.Equal("500", stage.scoreLabel.text);
+				StageScene.Kill(boss.subUnits[0]);
+				Assert.Equal(UnitState.Damaged, boss.state);
+				Assert.True(EngineHost.RunUntil(() => boss.skinSuffix == "2", 5f));
+				Assert.Equal(1000, User.instance.raidLastScore);
+				boss.SetDamage(null, 1500, ElementType.None, 0f, false);
+				Assert.Equal(1, boss.currPhaseNo);
+				Assert.True(EngineHost.RunUntil(() => boss.level == 2, 20f));
+				Assert.All(boss.subUnits, a => Assert.Equal(2, a.level));
+				Assert.NotEqual(UnitState.Dead, boss.subUnits[0].state);
+				Assert.Equal("0", boss.skinSuffix);
+				EngineHost.Run(6f);
+				float cast = breath.startWaitTime;
+				Assert.True(EngineHost.RunUntil(() => breath.startWaitTime > cast, 15f));
+			}, true);
+			Assert.DoesNotContain("Exception", errors);
+			// Giving up ends the raid as done, and the score is sent.
 			stage.GiveUpStage();
 			Assert.Equal(StageState.Success, stage.currState);
 			Assert.True(EngineHost.RunUntil(() => StageUIManager.realInstance.finishPanel.isOpened, 20f));
-			Assert.Equal(2000, run.score);
-			Assert.Equal(2000, game.server.state.users[User.instance.userId].raidWeekScore);
+			Assert.Equal(User.instance.raidLastScore, run.score);
+			Assert.True(run.score >= 2500);
+			Assert.Equal(run.score, game.server.state.users[User.instance.userId].raidWeekScore);
 
 			// A new raid given up before the boss is hit scores 0.
 			SceneManager.LoadScene("Main");

@@ -92,17 +92,17 @@ public sealed class GameHarness : IDisposable {
 
 	/// <summary>
 	/// What the game writes to the console while the action runs (the engine stand-in prints
-	/// Debug.Log and what it does for the device there).
+	/// Debug.Log and what it does for the device there; errors and exceptions go to the error stream).
 	/// </summary>
-	public static string Logged(Action action) {
-		TextWriter console = Console.Out;
+	public static string Logged(Action action, bool errors = false) {
+		TextWriter console = errors ? Console.Error : Console.Out;
 		StringWriter log = new StringWriter();
-		Console.SetOut(log);
+		if (errors) Console.SetError(log); else Console.SetOut(log);
 		try {
 			action();
 		}
 		finally {
-			Console.SetOut(console);
+			if (errors) Console.SetError(console); else Console.SetOut(console);
 		}
 		return log.ToString();
 	}

@@ -50,7 +50,8 @@ public class SimulatorTests {
 				LobbyLayout.Child<UILabel>(i.transform);
 			}).gameObject);
 			UISimulatorUnitGridItem[] enemies = units.GetComponentsInChildren<UISimulatorUnitGridItem>();
-			Assert.Equal(new[] { "Unit201", "Unit202", "Unit203", "Unit204", "Unit301", "Unit302", "Unit303", "Unit304", "Unit900" },
+			Assert.Equal(new[] { "Unit201", "Unit202", "Unit203", "Unit204", "Unit301", "Unit302", "Unit303", "Unit304",
+				"Unit311", "Unit312", "Unit313", "Unit314", "Unit319", "Unit900" },
 				enemies.Select(i => i.unitNo).OrderBy(n => n));
 			enemies[1].SelectUnit();
 			Assert.Same(enemies[1], units.selectedItem);

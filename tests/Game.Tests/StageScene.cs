@@ -147,6 +147,7 @@ internal static class StageScene {
 			UnitPrefab<UIBossUnit>(unit);
 		foreach (string unit in new[] { "Unit201", "Unit202", "Unit203" })
 			UnitPrefab<UIUnit>(unit);
+		RaidBoss("Unit311");
 		objects.prefMissions = new[] { Prefab<UISummonMission>("SummonMission", m => {
 			m.gameObject.AddComponent<TweenPosition>();
 			Transform requirement = m.transform.Find("prefReqUnit");
@@ -165,9 +166,10 @@ internal static class StageScene {
 		foreach (string bar in new[] { "LifeBar", "LegendLifeBar", "EnemyLifeBar", "EnemyBossLifeBar", "PVPLifeBar", "PVPLegendLifeBar" })
 			others.Add(Gauge(Prefab<UIHealthBar>(bar)).gameObject);
 		objects.prefOthers = others.ToArray();
-		// The legend units' magics; the raid bosses' phase magic, with the condition and the effect it makes.
+		// The legend units' magics; the raid bosses' phase magic and breath, with the condition and the effect they make.
 		objects.prefMagics = new[] { Prefab<UIMagic>("FireMagic").gameObject, Prefab<UIMagic>("IceMagic").gameObject,
-			Prefab<UIBalrogRage>("BalrogRage", m => m.attackEffectName = "RageTarget").gameObject };
+			Prefab<UIBalrogRage>("BalrogRage", m => m.attackEffectName = "RageTarget").gameObject,
+			Prefab<UIBalrogBreath>("BalrogBreath", m => m.isAuto = true).gameObject };
 		objects.prefConditions = new[] { Prefab<UIBuff>("Invincibility", b => b.condType = UnitCondition.Invincibility).gameObject,
 			Prefab<UIBuff>("DamageUp", b => b.condType = UnitCondition.DamageUp).gameObject };
 		objects.prefEffects = new[] { Prefab<UITargetEffect>("RageTarget").gameObject,
@@ -187,16 +189,38 @@ internal static class StageScene {
 	/// replaces the default one).
 	/// </summary>
 	public static T UnitPrefab<T>(string name) where T : UIUnit {
-		T unit = Prefab<T>(name, u => {
-			GameObject body = LobbyLayout.Child<Animator>(u.transform).gameObject;
-			body.AddComponent<MeshRenderer>();
-			body.AddComponent<Spine.Unity.SkeletonAnimator>();
-		});
+		T unit = Prefab<T>(name, Body);
 		List<GameObject> units = new List<GameObject>(ObjectManager.instance.prefUnits);
 		units.RemoveAll(u => u.name == name);
 		units.Add(unit.gameObject);
 		ObjectManager.instance.prefUnits = units.ToArray();
 		return unit;
+	}
+
+	static void Body(UIUnit unit) {
+		GameObject body = LobbyLayout.Child<Animator>(unit.transform).gameObject;
+		body.AddComponent<MeshRenderer>();
+		body.AddComponent<Spine.Unity.SkeletonAnimator>();
+	}
+
+	/// <summary>
+	/// The raid boss prefab: an enemy, undead as its score runs past its life, with its two arms (one unit
+	/// row) after its body; an arm's attack hits the cell before it, as the rage makes an arm with
+	/// no target attack.
+	/// </summary>
+	static void RaidBoss(string name) {
+		UIMultiBossUnit boss = UnitPrefab<UIMultiBossUnit>(name);
+		boss.isUndead = true;
+		boss.fixedTeam = Team.Enemy;
+		typeof(UIMultiBossUnit).GetField("subUnitNos", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(boss, new[] { "Unit319", "Unit319" });
+		boss.subUnitOffset = new[] { new Vector3(-50, 40, 0), new Vector3(-50, 80, 0) };
+		boss.subUnits = new UIPartUnit[2];
+		for (int i = 0; i < 2; i++) {
+			boss.subUnits[i] = LobbyLayout.Child<UIPartUnit>(boss.transform);
+			boss.subUnits[i].parentUnit = boss;
+			boss.subUnits[i].attackType = AttackType.Location;
+			Body(boss.subUnits[i]);
+		}
 	}
 
 	internal static UIBoard Board(string name) {

@@ -34,8 +34,10 @@ public class StageTests {
 			StageNormalManager stage = Play(LobbyLayout.Open(), "Stage0001");
 			// The two spawn rows at 2 s are one frame: both lanes' monsters came in together.
 			Assert.Equal(new[] { "Unit201", "Unit203" }, Monsters().Select(u => u.unitInfo.no).OrderBy(n => n));
-			// The stage boss comes at 20 s; its fall (a kill for the quests) clears the stage.
+			// The stage boss comes at 20 s, with none of the raid boss's magic; its fall (a kill for
+			// the quests) clears the stage.
 			UIUnit boss = StageScene.Boss(Team.Enemy);
+			Assert.DoesNotContain(boss.activedMagics, m => m is UIBalrogRage || m is UIBalrogBreath);
 			long gems = User.instance.blueGem.value;
 			StageScene.Kill(boss);
 			Assert.True(EngineHost.RunUntil(() => stage.currState == StageState.Success, 5f));
