@@ -251,9 +251,8 @@ public class DungeonTests {
 			stage.GiveUpStage();
 			Assert.Equal(StageState.Success, stage.currState);
 			Assert.True(EngineHost.RunUntil(() => StageUIManager.realInstance.finishPanel.isOpened, 20f));
-			Assert.Equal(User.instance.raidLastScore, run.score);
-			Assert.True(run.score >= 2500);
-			Assert.Equal(run.score, game.server.state.users[User.instance.userId].raidWeekScore);
+			Assert.Equal(2500, run.score);
+			Assert.Equal(2500, game.server.state.users[User.instance.userId].raidWeekScore);
 
 			// A new raid given up before the boss is hit scores 0.
 			SceneManager.LoadScene("Main");

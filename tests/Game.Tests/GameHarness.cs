@@ -96,13 +96,14 @@ public sealed class GameHarness : IDisposable {
 	/// </summary>
 	public static string Logged(Action action, bool errors = false) {
 		TextWriter console = errors ? Console.Error : Console.Out;
+		Action<TextWriter> redirect = errors ? Console.SetError : (Action<TextWriter>)Console.SetOut;
 		StringWriter log = new StringWriter();
-		if (errors) Console.SetError(log); else Console.SetOut(log);
+		redirect(log);
 		try {
 			action();
 		}
 		finally {
-			if (errors) Console.SetError(console); else Console.SetOut(console);
+			redirect(console);
 		}
 		return log.ToString();
 	}
