@@ -313,6 +313,7 @@ public class EnemyController : MonoBehaviour
 				unit.unitInfo.level = monsterLevel;
 				if (timeIsOver)
 					SetTimeOverUnit(unit);
+				return true;
 			}
 		}
 		else if (mode == EnemyMode.Neutral)
@@ -328,8 +329,7 @@ public class EnemyController : MonoBehaviour
 				return true;
 			}
 		}
-		// Random mode always ends up here, even after a successful spawn. In that mode the ground
-		// effect fallback and summonCount see every spawn as a failure.
+		// Only a failed spawn ends up here. The caller then falls back to the ground effect.
 		return false;
 	}
 	void SetTimeOverUnit(UIUnit unit)
