@@ -506,7 +506,7 @@ public class ItemManager : MonoBehaviour
                 return -1;
             }
         }
-        return storedItem.currCount;
+        return storedItem != null ? storedItem.currCount : -1;
     }
 
     public int GetMethodCount()
