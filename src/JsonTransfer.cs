@@ -57,9 +57,15 @@ public class JsonTransfer : MonoBehaviour {
 				JsonData jddd = jdd[0];
 				List<string> listKey = new List<string>( jddd.Keys);
 				for( int i=0 ; i<listKey.Count ; i++) {
-					// Unlike the object branch, nested values here go through ToString rather than
-					// ToJson.
-					dic.Add( listKey[i], jddd[listKey[i]].ToString());
+					// As in the object branch, nested values go through ToJson and a JSON null
+					// becomes an empty string.
+					JsonData elm = jddd[listKey[i]];
+					if( elm == null)
+						dic.Add( listKey[i], string.Empty);
+					else if( elm.IsObject || elm.IsArray)
+						dic.Add( listKey[i], elm.ToJson());
+					else
+						dic.Add( listKey[i], elm.ToString());
 				}
 			}
 			else if( jdd.Count > 0)
