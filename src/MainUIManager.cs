@@ -335,11 +335,11 @@ public class MainUIManager : UIManager
 		if(uiMode == MainUIMode.Replace)
 		{
 			if (mainUI.selectedMenu == MainMenu.Default)
-				ShowMainMenu(MainMenu.Board);
+				ShowMainMenu(MainMenu.Board, MainUIMode.Replace);
 			else if (mainUI.selectedMenu == MainMenu.Board)
-				ShowMainMenu(MainMenu.Unit);
+				ShowMainMenu(MainMenu.Unit, MainUIMode.Replace);
 			else
-				ShowMainMenu(MainMenu.Default);
+				ShowMainMenu(MainMenu.Default, MainUIMode.Replace);
 		}
 		else
 			ShowMainMenu(MainMenu.Default);
