@@ -995,6 +995,9 @@ public class NetworkManager : MonoBehaviour
             catch
             {
                 errorMessage = LocalizationManager.instance.GetText("ServerFailure");
+                if (failCallback != null)
+                    failCallback();
+                yield break;
             }
             if (sucCallback != null) sucCallback();
             yield break;
