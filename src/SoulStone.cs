@@ -147,7 +147,8 @@ public class SoulStone : Item {
 				return true;
 			}
 			else if( this.isRandom == true ) {
-				// A random stone applies the pre-rolled stone, which carries the same count.
+				// A random stone applies the pre-rolled stone, which is given the same count.
+				this.realSoulStone.currCount = this.currCount;
 				return this.realSoulStone.ApplyItem();
 			}
 			else {
