@@ -174,9 +174,9 @@ public class StageUIManager : UIManager {
         StartCoroutine( mapZoom );
     }
     private IEnumerator ZoomOut( float duration, float zoom ) {
-        // Zooming out to a level at or above the current one does nothing and leaves mapZoom as
-        // set by the caller.
+        // Zooming out to a level at or above the current one does nothing and clears mapZoom.
         if( zoom >= battleMap.currZoom ) {
+            mapZoom = null;
             yield break;
         }
 
@@ -206,6 +206,7 @@ public class StageUIManager : UIManager {
     private IEnumerator ZoomIn(float duration, float zoom, Vector3 position) {
         // A target at or below the current zoom returns at once.
         if( zoom <= battleMap.currZoom ) {
+            mapZoom = null;
             yield break;
         }
 
@@ -226,11 +227,12 @@ public class StageUIManager : UIManager {
     }
 
     /// <summary>
-    /// mapZoom is not cleared here; the next zoom overwrites it.
+    /// mapZoom is cleared here once the running zoom is stopped.
     /// </summary>
     public void StopZoomMap() {
         if( mapZoom != null ) {
             StopCoroutine( mapZoom );
+            mapZoom = null;
         }
     }
 
