@@ -86,6 +86,17 @@ public class UIAreaShield : UIMagic
 				}
 			}
 
+			// Listed units beyond the point where each scan stopped are checked here as well; the
+			// owner keeps the shield.
+			for (int k = includedUnits.Count - 1; k >= 0; k--)
+			{
+				if (includedUnits[k] != ownerUnit && !currUnits.Contains(includedUnits[k]))
+				{
+					includedUnits[k]._RemoveCondition(shieldBuff);
+					includedUnits.RemoveAt(k);
+				}
+			}
+
 			t += Time.deltaTime;
 			yield return null;
 		}
