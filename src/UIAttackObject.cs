@@ -117,6 +117,10 @@ public class UIAttackObject : MonoBehaviour
 						}
 					}
 				}
+				else if (GetComponent<SpriteRenderer>() != null)
+				{
+					GetComponent<SpriteRenderer>().flipX = false;
+				}
 				else
 				{
 					if (this._direction.x > 0)
@@ -124,7 +128,7 @@ public class UIAttackObject : MonoBehaviour
 				}
 
 				if (this._direction.x > 0)
-					transform.localPosition += Vector3.left * this.modPosX * 2f;
+					transform.localPosition += Vector3.right * this.modPosX * 2f;
 			}
 
 			this._direction = value;
