@@ -564,6 +564,7 @@ public class UIBoard : MonoBehaviour {
 		if(isStarted) {
 			// The index advances only after a coin is used or found empty. A coin that is merely
 			// short on mana is retried on the next tick, which keeps the order.
+			if(currAutoCoinIdx < 0) currAutoCoinIdx = 0;
 			UICoinSlot slot = unitSlots[currAutoCoinIdx];
 			if(IsUsable(slot)) {
 				currAutoCoinIdx = GetNextSlotIndex(currAutoCoinIdx);
@@ -586,7 +587,7 @@ public class UIBoard : MonoBehaviour {
 		currSlotIdx++;
 		for(int i = 0; i < Board.maxUnitCoinCount; i++) {
 			// The index wraps at whichever is smaller, availableCoin or maxUnitCoinCount. It
-			// returns -1 when every slot is empty, and AutoUseCoin would then index with it.
+			// returns -1 when every slot is empty, and AutoUseCoin then starts again from 0.
 			if(currSlotIdx >= currBoard.availableCoin || currSlotIdx >= Board.maxUnitCoinCount) currSlotIdx = 0;
 			if(unitSlots[currSlotIdx].isEmpty) {
 				currSlotIdx++;

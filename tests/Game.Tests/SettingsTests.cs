@@ -144,6 +144,13 @@ public class SettingsTests {
 			board.SetAutoCoin(true);
 			Assert.Equal(1, PlayerPrefs.GetInt("AutoBoard", 0));
 			Assert.False(board.autoLocker.activeSelf);
+			// With the deck emptied, auto play finds no coin tick after tick and goes on.
+			CoinManager.instance.ReplaceCoin(null, 0, null);
+			CoinManager.instance.ReplaceCoin(null, 1, null);
+			UIBoard empty = StageBoard();
+			empty.StartBoard();
+			empty.AutoUseCoin();
+			empty.AutoUseCoin();
 			// The next stage's board starts in auto; turned off there, it stays off.
 			UIBoard next = StageBoard();
 			next.StartBoard();
