@@ -10,6 +10,7 @@ public class UIEffectRemover : MonoBehaviour
 	public EventDelegate onFinish;
 
 	private bool isStarted = false;
+	private bool isRemoving = false;
 
 	void Start()
 	{
@@ -43,6 +44,7 @@ public class UIEffectRemover : MonoBehaviour
 
 	public void RemoveObject()
 	{
+		isRemoving = true;
 		if(onFinish != null) onFinish.Execute();
 
 		if(isInstant) Destroy(gameObject);
@@ -50,10 +52,16 @@ public class UIEffectRemover : MonoBehaviour
 	}
 
 	/// <summary>
-	/// onFinish also runs when the object is disabled, so a timed removal can fire it twice.
+	/// onFinish also runs when the object is disabled, unless RemoveObject already ran it.
 	/// </summary>
 	void OnDisable()
 	{
+		if(isRemoving)
+		{
+			isRemoving = false;
+			return;
+		}
+
 		if(onFinish != null) onFinish.Execute();
 
 		if(isInstant) Destroy(gameObject);
