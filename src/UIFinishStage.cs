@@ -40,7 +40,7 @@ public class UIFinishStage : UIPopupWindow {
 			// 11, stageCount 10 and stageOrder 20, the result is 9 % 10 + 1 = 10, so it is the
 			// last stage.
 			int ordinal = (StageManager.instance.currStage.stageOrder - StageManager.instance.currStage.region.startStageOrder) % StageManager.instance.currStage.region.stageCount + 1;
-			if(ordinal == StageManager.instance.currStage.region.stageCount) isLastStage = true;
+			isLastStage = (ordinal == StageManager.instance.currStage.region.stageCount);
 
 			if(isLastStage) {
 				if(restartBtn != null) restartBtn.SetActive(true);
