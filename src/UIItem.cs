@@ -75,7 +75,10 @@ public class UIItem : MonoBehaviour
 		set
 		{
 			if (value)
-				countLabel.text = string.Empty;
+			{
+				if (countLabel != null)
+					countLabel.text = string.Empty;
+			}
 			else
 				count = _count;
 		}
