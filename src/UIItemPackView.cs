@@ -174,6 +174,7 @@ public class UIItemPackView : UIItemView
 			}
 			else
 			{
+				itemPack.currCount = count;
 				itemObject.count = item.currCount * itemPack.currCount;
 			}
 		}
