@@ -57,6 +57,7 @@ public class UILoading : UIBase
         if ( loading != null )
         {
             StopCoroutine( loading );
+            loading = null;
         }
         if ( onFinish != null )
         {
