@@ -15,6 +15,7 @@ public class UIMagic : UIAttackObject {
 	public bool isActivate = false;
 	public bool castIfTargetExists = false;
 	protected IEnumerator wait;
+	private IEnumerator running;
 
 	public float castSpeed {
 		// Playback speed that fits the cast motion into castTime; a 1 s motion with a 0.5 s
@@ -85,13 +86,15 @@ public class UIMagic : UIAttackObject {
 			// Guarded so that calling Activate again does not start a second cooldown coroutine.
 			if(wait == null){
 				wait = WaitCoolTime();
+				running = wait;
 				StartCoroutine(wait);
 			}
 		}else{
-			if(wait != null){
-				StopCoroutine(wait);
-				wait = null;
+			if(running != null){
+				StopCoroutine(running);
+				running = null;
 			}
+			wait = null;
 		}
 	}
 	
@@ -141,6 +144,7 @@ public class UIMagic : UIAttackObject {
 			// Set before the new wait starts so the next cooldown uses the regular coolTime.
 			coolTime = magicInfo.coolTime;
 			wait = WaitCoolTime();
+			running = wait;
 			StartCoroutine(wait);
 			return true;
 		}
