@@ -12,6 +12,7 @@ public class UIMissionUnitGrid : UIGrid {
 
 	public void InitGrid() {
 		NGUITools.DestroyChildren(transform);
+		transform.DetachChildren();
 		activeList.Clear();
 	}
 
@@ -38,8 +39,8 @@ public class UIMissionUnitGrid : UIGrid {
 	}
 
 	/// <summary>
-	/// idx must be a valid child index. Children removed by DestroyChildren are only destroyed at
-	/// the end of the frame, so indices right after InitGrid can point at old children.
+	/// idx must be a valid child index. Children removed by InitGrid are detached at once, so
+	/// indices right after InitGrid point only at new children.
 	/// </summary>
 	public void SetActive(int idx, bool active = true) {
 		if(active == true) {
