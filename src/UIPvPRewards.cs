@@ -35,6 +35,7 @@ public class UIPvPRewards : UIBase {
 		// Detaching makes sure the destroyed rows do not take part in Reposition.
 		grid.transform.DetachChildren();
 		bool isStatic = scrollView.panel.widgetsAreStatic;
+		scrollView.panel.widgetsAreStatic = false;
 		for(int i = 0; i < rewardList.Count; i++) {
 			UIPvPRewardItem item = NGUITools.AddChild(grid.gameObject, prefab).GetComponent<UIPvPRewardItem>();
 			item.pvpRewardClass = rewardList[i];
