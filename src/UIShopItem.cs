@@ -65,7 +65,7 @@ public class UIShopItem : MonoBehaviour
 
                 if (itemView != null)
                 {
-                    Destroy(itemView);
+                    Destroy(itemView.gameObject);
                 }
                 itemView = _item.shopItem.Show(Vector3.zero, transform, 1.0f, 1.0f);
                 if (itemView != null)
