@@ -79,6 +79,8 @@ public class UIShopPackage : UIShopItem
     {
         if (countLabel != null)
         {
+            UIButton packButton = packImage.GetComponentInChildren<UIButton>();
+            if (packButton != null) packButton.isEnabled = true;
             if (_item.maxCount == 0)
             {
                 countLabel.text = LocalizationManager.instance.GetText("NonLimitPurchase");

@@ -1,6 +1,7 @@
 // J08: the free chest of the shop (slot Slot000); J09: buying with gems in the lobby's shop tab.
 using System;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class ShopTests {
@@ -19,6 +20,7 @@ public class ShopTests {
 		}).gameObject;
 		shop.prefShopPackage = LobbyLayout.Prefab<UIShopPackage>().gameObject;
 		shop.recmdPackage = LobbyLayout.Child<UIShopPackage>(shop.transform);
+		shop.recmdPackage.packImage.gameObject.AddComponent<UIButton>();
 		shop.Open();
 		ui.ShowShopView();
 		EngineHost.Step();
@@ -134,6 +136,19 @@ public class ShopTests {
 			Assert.Equal(LocalizationManager.instance.GetText("PinkGemShortage"), LobbyLayout.LastMessage());
 			Assert.Equal(29, User.instance.pinkGem.value);
 			Assert.False(ui.chestOpenPanel.isOpened);
+
+			// The recommended pack bought to its limit: the banner moves on to the next pack, which
+			// can be bought.
+			shop.SelectTab(shop.shopTabs[2]);
+			UIButton banner = shop.recmdPackage.packImage.GetComponent<UIButton>();
+			Assert.Equal("Shop0017", shop.recmdPackage.item.itemNo);
+			StoreStandIn.ApproveNextPurchase();
+			shop.recmdPackage.Select();
+			shop.packDesc.Purchase();
+			Assert.False(banner.isEnabled);
+			shop.SelectTab(shop.shopTabs[2]);
+			Assert.Equal("Shop0014", shop.recmdPackage.item.itemNo);
+			Assert.True(banner.isEnabled);
 
 			// A package: bought once, its items applied, then sold out.
 			User.instance.pinkGem.value = 100;
