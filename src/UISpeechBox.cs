@@ -118,8 +118,15 @@ public class UISpeechBox : UIPopupWindow
                     speakerObj = ObjectManager.instance.CreateUnitObject(unit, speakerView.transform);
                 }
 
-                speakerObj.GetComponentInChildren<MeshRenderer>().sortingLayerName = SpeechManager.instance.speakerSortingLayer;
-                speakerObj.GetComponentInChildren<MeshRenderer>().sortingOrder = SpeechManager.instance.speakerSortingOrder;
+                if (speakerObj == null)
+                    return;
+
+                MeshRenderer speakerRenderer = speakerObj.GetComponentInChildren<MeshRenderer>();
+                if (speakerRenderer != null)
+                {
+                    speakerRenderer.sortingLayerName = SpeechManager.instance.speakerSortingLayer;
+                    speakerRenderer.sortingOrder = SpeechManager.instance.speakerSortingOrder;
+                }
 
                 speakerObj.transform.localPosition += Vector3.down * 300f;
 
@@ -182,6 +189,8 @@ public class UISpeechBox : UIPopupWindow
         speakerName.text = speech.characterName;
         nextArrow.SetActive(false);
 
+        if (speak != null)
+            StopCoroutine(speak);
         speak = Speech(speech.content);
         StartCoroutine(speak);
     }
@@ -236,6 +245,12 @@ public class UISpeechBox : UIPopupWindow
     {
         isWaiting = false;
         viewIdx = 0;
+
+        if (speak != null)
+        {
+            StopCoroutine(speak);
+            speak = null;
+        }
 
         speechText.text = string.Empty;
 
