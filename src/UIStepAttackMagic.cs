@@ -40,9 +40,10 @@ public class UIStepAttackMagic : UILocationAttackMagic {
 		Location leftLoc = targetLocation - new Location(Vector2.right*(attackAreaSize.x-effWidth));
 		Location rightLoc = targetLocation + new Location(Vector2.right*(attackAreaSize.x-effWidth));
 		if(currStepRight){
-			// stepEffects are only set when attackEffectName is non-empty, so this loop depends on
-			// it being set.
+			// stepEffects are only set when attackEffectName is non-empty, so unset entries are
+			// skipped.
 			for(int i = 0; i < stepEffects.Length; i++){
+				if(stepEffects[i] == null) continue;
 				TweenPosition ele = stepEffects[i].GetComponent<TweenPosition>();
 				ele.from = Location.ConvertToPosition(leftLoc+new Location(0,i));
 				ele.to = Location.ConvertToPosition(rightLoc+new Location(0,i));
@@ -70,6 +71,7 @@ public class UIStepAttackMagic : UILocationAttackMagic {
 			}
 		}else{
 			for(int i = 0; i < stepEffects.Length; i++){
+				if(stepEffects[i] == null) continue;
 				TweenPosition ele = stepEffects[i].GetComponent<TweenPosition>();
 				ele.from = Location.ConvertToPosition(rightLoc+new Location(0,i));
 				ele.to = Location.ConvertToPosition(leftLoc+new Location(0,i));
