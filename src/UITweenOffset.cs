@@ -76,6 +76,8 @@ public class UITweenOffset : MonoBehaviour
         
         // Snaps to the exact target, since the last step can overshoot.
         SetOffset(to);
+
+        EventDelegate.Execute(onFinish);
     }
 
     private void SetOffset(Vector2 offset)
