@@ -270,6 +270,8 @@ public class UIUnit : MonoBehaviour {
 	private Spine.Skeleton _skeleton = null;
 
 	protected IEnumerator currMotion = null;
+	private Vector3 enterScale;
+	private bool isEnterScaling = false;
 	protected UIMagic castMagic = null;
 	private bool isForced = false;
 	public UIUnit target;
@@ -644,6 +646,12 @@ public class UIUnit : MonoBehaviour {
 		
 		if(currMotion != null)
 			StopCoroutine(currMotion);
+		
+		// An entry motion cut short leaves the unit at its full scale.
+		if(isEnterScaling) {
+			isEnterScaling = false;
+			thisTransform.localScale = enterScale;
+		}
 		
 		switch(uState) {
 		case UnitState.Idle:
@@ -1179,6 +1187,8 @@ public class UIUnit : MonoBehaviour {
 		protected virtual IEnumerator Enter() {			
 			if(activeEnterMotion) {
 				Vector3 orgScale = thisTransform.localScale;
+				enterScale = orgScale;
+				isEnterScaling = true;
 				float t = 0f;
 				while(t < 1f) {
 					thisTransform.localScale = orgScale * t;
@@ -1245,6 +1255,7 @@ public class UIUnit : MonoBehaviour {
 			
 			// 이동으로 인해 눈덩이 효과 (움직이는 동안 기절)
 			if(AddCondition(UnitCondition.Stunned, durationTime) == null) {
+				isForced = false;
 				yield break;
 			}
 			
@@ -1366,7 +1377,7 @@ public class UIUnit : MonoBehaviour {
 
 	/// <summary>
 	/// With remove true, a rejected condition is destroyed and null is returned. With remove false,
-	/// the object is returned even when rejected, so the caller keeps ownership.
+	/// a rejected condition is not destroyed and null is returned, so the caller keeps ownership.
 	/// </summary>
 	protected virtual UICondition _AddCheckCondition(UICondition condObj, bool remove = true) {
 
@@ -1384,7 +1395,7 @@ public class UIUnit : MonoBehaviour {
 				condObj.Remove();
 				return null;
 			}
-			return condObj;
+			return null;
 		}
 
 		List<UICondition> expCond = GetConditions(condObj.condType);
@@ -1410,7 +1421,7 @@ public class UIUnit : MonoBehaviour {
 			return null;
 		}
 
-		return condObj;
+		return null;
 		
 	}
 	
@@ -1606,6 +1617,8 @@ public class UIUnit : MonoBehaviour {
 		
 		}
 		
+		if(findUnit == this)
+			findUnit = null;
 		return findUnit;
 	}
 	public Team[] GetTargetTeams(Team findTeam) {

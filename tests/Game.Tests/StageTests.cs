@@ -34,6 +34,11 @@ public class StageTests {
 			StageNormalManager stage = Play(LobbyLayout.Open(), "Stage0001");
 			// The two spawn rows at 2 s are one frame: both lanes' monsters came in together.
 			Assert.Equal(new[] { "Unit201", "Unit203" }, Monsters().Select(u => u.unitInfo.no).OrderBy(n => n));
+			// A push on a monster stunned for longer ends at once, and the next push is taken.
+			UIUnit monster = Monsters()[0];
+			monster.AddCondition(UnitCondition.Stunned, 10f);
+			Assert.True(monster.ForceMovement(new Location(1, 0), 0.5f));
+			Assert.True(monster.ForceMovement(new Location(1, 0), 0.5f));
 			// The stage boss comes at 20 s, with none of the raid boss's magic; its fall (a kill for
 			// the quests) clears the stage.
 			UIUnit boss = StageScene.Boss(Team.Enemy);
