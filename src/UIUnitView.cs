@@ -201,6 +201,7 @@ public class UIUnitView : UIPopupWindow {
     public void RefreshLevel(bool listUpdate = false) {
         if (unit != null) {
             // 유닛 레벨 표시
+            unitExp.gameObject.SetActive(true);
             if (unit.level > 0) {
                 unitLevel.spriteName = unit.level.ToString();
                 unitExp.maxValue = unit.maxExp;
@@ -274,7 +275,7 @@ public class UIUnitView : UIPopupWindow {
         }
         else {
             unitLevel.spriteName = "common_Empty_Image";
-            // The bar is hidden here but never shown again in this class.
+            // The bar is hidden here and shown again when a unit is set.
             unitExp.gameObject.SetActive(false);
             if (levelUpBtn != null) {
                 levelUpBtn.isEnabled = false;
