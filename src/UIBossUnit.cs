@@ -254,7 +254,7 @@ public class UIBossUnit : UIUnit
 
     /// <summary>
     /// Debuffs are refused. With remove true they are destroyed and null is returned; otherwise
-    /// they are returned unchanged. All other conditions go to the base check.
+    /// they are kept and null is returned. All other conditions go to the base check.
     /// </summary>
     protected override UICondition _AddCheckCondition(UICondition condObj, bool remove = true)
     {
@@ -267,7 +267,7 @@ public class UIBossUnit : UIUnit
             }
             else
             {
-                return condObj;
+                return null;
             }
         }
 
