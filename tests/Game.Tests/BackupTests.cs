@@ -1,4 +1,4 @@
-// J28: backup from the settings and restore from the intro's restore popup, through GAMEManager
+// Backup from the settings and restore from the intro's restore popup, through GAMEManager
 // (setBackupUserInfo, getBackupUserInfo, setRestoreUserInfo).
 using System.IO;
 using System.Linq;

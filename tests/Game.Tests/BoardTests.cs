@@ -1,4 +1,4 @@
-// J06: boards in the lobby's board tab: parts combined into a board, a board equipped, boards
+// Boards in the lobby's board tab: parts combined into a board, a board equipped, boards
 // levelled up by the experience a stage gives.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J07: chests in the lobby's chest tab: received into a slot, waited on or rushed with pink gems,
+// Chests in the lobby's chest tab: received into a slot, waited on or rushed with pink gems,
 // slots unlocked with gems, opened into coins, gems and user experience.
 using System.Collections.Generic;
 using System.Reflection;

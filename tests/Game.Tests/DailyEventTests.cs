@@ -1,4 +1,4 @@
-// J14: the daily event (seven days of attendance), claimed as the lobby opens its popup.
+// The daily event (seven days of attendance), claimed as the lobby opens its popup.
 using System;
 using System.Collections.Generic;
 using System.IO;

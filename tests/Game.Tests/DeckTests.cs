@@ -1,4 +1,4 @@
-// J05: deck building on the equipped board: a coin placed from its info popup onto a slot,
+// Deck building on the equipped board: a coin placed from its info popup onto a slot,
 // replaced, taken off; the deck is kept in TB_Local_DeckInfo.
 using UnityEngine;
 using Xunit;

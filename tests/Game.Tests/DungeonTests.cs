@@ -1,5 +1,5 @@
-// The dungeon battles: J24 piggy (UIPiggyInfo loads "Piggy"), J25 weekly (UIDungeonStage loads
-// "Weekly"), and the battle part of J22 PvP ("PVPStage", result sent with setPvpEnd) and J23 raid
+// The dungeon battles: piggy (UIPiggyInfo loads "Piggy"), weekly (UIDungeonStage loads
+// "Weekly"), and the battle part of PvP ("PVPStage", result sent with setPvpEnd) and raid
 // ("RaidStage", score sent with setRaidEnd); their lobby popups and server records are tested with
 // the server jobs.
 using System;

@@ -1,4 +1,4 @@
-// J19: the assemble forge, from the lobby's forge tab.
+// The assemble forge, from the lobby's forge tab.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

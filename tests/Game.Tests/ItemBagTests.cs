@@ -1,4 +1,4 @@
-// J20 and J21: the item bag and the collection book, popups of the lobby.
+// The item bag and the collection book, popups of the lobby.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J01: first launch and login, through GAMEManager as player/ starts it.
+// First launch and login, through GAMEManager as player/ starts it.
 using System.IO;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J12: the mailbox of the lobby; server mails (getUserMailbox, setUseRewardItem) and local mails
+// The mailbox of the lobby; server mails (getUserMailbox, setUseRewardItem) and local mails
 // (TB_Local_MailBoxList).
 using System;
 using System.Linq;

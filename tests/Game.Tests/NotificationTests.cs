@@ -1,4 +1,4 @@
-// J30: a chest's ready time scheduled as a local notification when the chest is received, and
+// A chest's ready time scheduled as a local notification when the chest is received, and
 // cancelled when it is rushed open (NoticeManager on the notifications stand-in). The free chest's
 // own text is asserted in ShopTests, a chest already open left out in SettingsTests' chest alarm.
 using System;

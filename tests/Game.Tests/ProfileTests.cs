@@ -1,4 +1,4 @@
-// J27: the profile popup of the lobby: profile info sent and read back (setFlipperInfo), rename
+// The profile popup of the lobby: profile info sent and read back (setFlipperInfo), rename
 // (getCheckDuplication, setNickName).
 using System;
 using UnityEngine;

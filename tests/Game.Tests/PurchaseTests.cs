@@ -1,4 +1,4 @@
-// J10: in-app purchase of a gem pack from the shop's description popup through IAPManager on the
+// In-app purchase of a gem pack from the shop's description popup through IAPManager on the
 // billing stand-in, which answers unpaid unless the test itself approves the next purchase; a paid
 // purchase grants the gems and sends the payment to the server with addPayment.
 using System.Linq;

@@ -1,4 +1,4 @@
-// J22: PvP from the lobby's PvP popup: deck uploaded (setPvpDeck), record read (getUserPvpInfo),
+// PvP from the lobby's PvP popup: deck uploaded (setPvpDeck), record read (getUserPvpInfo),
 // opponent matched (getPvpOpponent), match started (setPvpStart, then the "PVPStage" scene) and
 // ended as the PvP stage ends it (PvPManager.FinishCurrentPvP, setPvpEnd).
 using System;

@@ -1,4 +1,4 @@
-// J13: quests and achievements, from the quest popup of the lobby.
+// Quests and achievements, from the quest popup of the lobby.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

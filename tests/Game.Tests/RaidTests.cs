@@ -1,4 +1,4 @@
-// J23: the raid from the lobby's raid popup: raid info (getUserRaidInfo), start (setRaidStart, then
+// The raid from the lobby's raid popup: raid info (getUserRaidInfo), start (setRaidStart, then
 // GAMEManager.OnStartRaid loads the raid scene), end with the score as the raid stage sends it
 // (setRaidEnd), the week ranking (getWeekRaidRanking) and another player's raid deck (getRaidDeck).
 using System;

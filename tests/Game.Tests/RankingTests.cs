@@ -1,4 +1,4 @@
-// J26: the rankings popup of the profile (getUserRanking, getTotalPvPRanking, getTotalRaidRanking),
+// The rankings popup of the profile (getUserRanking, getTotalPvPRanking, getTotalRaidRanking),
 // the PvP popup's week ranking (getWeekPvpRanking) and another player's PvP deck (getUserPvpInfo).
 // The raid week ranking and raid deck are in RaidTests.
 using System.Linq;

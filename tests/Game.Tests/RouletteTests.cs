@@ -1,4 +1,4 @@
-// J11: the daily roulette of the shop tab (UIRullet on ItemManager's Rullet): one spin a day, the
+// The daily roulette of the shop tab (UIRullet on ItemManager's Rullet): one spin a day, the
 // ad spin refused (the ads stand-in is never ready), rerolls free three times and then for pink
 // gems.
 using System;

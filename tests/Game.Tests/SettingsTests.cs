@@ -1,5 +1,5 @@
-// J29 settings (sound, chest alarm, zoom, review link, full reset) through UISetting's handlers, and
-// J04 the in-stage auto-battle toggle through UIBoard, as their buttons call them.
+// Settings (sound, chest alarm, zoom, review link, full reset) through UISetting's handlers, and
+// the in-stage auto-battle toggle through UIBoard, as their buttons call them.
 using System.IO;
 using Assets.SimpleAndroidNotifications;
 using UnityEngine;

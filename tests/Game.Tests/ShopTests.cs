@@ -1,4 +1,4 @@
-// J08: the free chest of the shop (slot Slot000); J09: buying with gems in the lobby's shop tab.
+// The free chest of the shop (slot Slot000); buying with gems in the lobby's shop tab.
 using System;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -1,4 +1,4 @@
-// J32: the development simulator scene (no player path loads it): the idle stage with the
+// The development simulator scene (no player path loads it): the idle stage with the
 // SimulatorManager, the stage editor, and the simulator's coin and unit lists.
 using System.Linq;
 using UnityEngine;

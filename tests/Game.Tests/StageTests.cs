@@ -1,5 +1,5 @@
-// J03: a normal stage chosen in the lobby (MainUIManager.OnStart loads "Stage"), played, cleared
-// and rewarded, then the finish panel's next stage and restart. J31: pause and resume through the
+// A normal stage chosen in the lobby (MainUIManager.OnStart loads "Stage"), played, cleared
+// and rewarded, then the finish panel's next stage and restart. Pause and resume through the
 // settings popup, give up, leave the stage, quit the game.
 using System;
 using System.Collections.Generic;

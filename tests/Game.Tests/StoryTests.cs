@@ -1,4 +1,4 @@
-// J02: the main story advancing through its steps (saved only on its rest steps), the scene talks
+// The main story advancing through its steps (saved only on its rest steps), the scene talks
 // read from the database, and the tutorials queued, shown one at a time on the lobby's tutorial
 // panel and marked shown (StoryManager, SpeechManager, TutorialManager).
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J15-J18: the unit list and its new flags, the unit upgrade (coins fed as soul stones, level up
+// The unit list and its new flags, the unit upgrade (coins fed as soul stones, level up
 // with blue gems), evolution, and extracting the extra coins, from the lobby's unit tab.
 using System;
 using System.Collections.Generic;
