@@ -261,7 +261,7 @@ public class UICoinSlot : MonoBehaviour
 			// The fill grows as the cooldown runs down, e.g. remain 3, cool 10 gives 0.7; the
 			// label rounds up, so 2.1 seconds shows "3".
 			disableImg.fillAmount = 1 - (remainTime / coolTime);
-			disableCount.text = ((int)Mathf.CeilToInt(remainTime)).ToString("F0");
+			disableCount.text = Mathf.CeilToInt(remainTime).ToString("F0");
 		}
 		else
 		{

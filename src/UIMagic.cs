@@ -47,7 +47,7 @@ public class UIMagic : UIAttackObject {
 	{
 		// Damage is the owner's attack scaled by magicValue and rounded up; attack 10 with value
 		// 1.25 gives 13.
-		attackDamage = (int)Mathf.CeilToInt(atkUnit.attackDamage*magicInfo.magicValue);
+		attackDamage = Mathf.CeilToInt(atkUnit.attackDamage*magicInfo.magicValue);
 		elementRate = atkUnit.elementRate;
 		direction = atkUnit.direction;
 		targetLocation = GetTargetLocation(atkUnit);
