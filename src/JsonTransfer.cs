@@ -33,17 +33,7 @@ public class JsonTransfer : MonoBehaviour {
 			for( int i=0 ; i<listKey.Count ; i++) {
 				// A JSON null value becomes an empty string, so every key of the data object is
 				// present in the map.
-				if( jdd[listKey[i]] == null)
-					dic.Add( listKey[i], string.Empty);
-				else {
-					JsonData elm = jdd[listKey[i]];
-					if( elm.IsObject || elm.IsArray) {
-						dic.Add( listKey[i], elm.ToJson());
-					}
-					else {
-						dic.Add( listKey[i], elm.ToString());
-					}
-				}
+				dic.Add( listKey[i], FlatValue( jdd[listKey[i]]));
 			}
 		}
 
@@ -59,13 +49,7 @@ public class JsonTransfer : MonoBehaviour {
 				for( int i=0 ; i<listKey.Count ; i++) {
 					// As in the object branch, nested values go through ToJson and a JSON null
 					// becomes an empty string.
-					JsonData elm = jddd[listKey[i]];
-					if( elm == null)
-						dic.Add( listKey[i], string.Empty);
-					else if( elm.IsObject || elm.IsArray)
-						dic.Add( listKey[i], elm.ToJson());
-					else
-						dic.Add( listKey[i], elm.ToString());
+					dic.Add( listKey[i], FlatValue( jddd[listKey[i]]));
 				}
 			}
 			else if( jdd.Count > 0)
@@ -76,6 +60,15 @@ public class JsonTransfer : MonoBehaviour {
 
 		return dic;
 	} //func end
+
+	// A value of the flat map: empty for a JSON null, the JSON text of an object or array.
+	static string FlatValue( JsonData elm) {
+		if( elm == null)
+			return string.Empty;
+		if( elm.IsObject || elm.IsArray)
+			return elm.ToJson();
+		return elm.ToString();
+	}
 
 	/// <summary>
 	/// Returns only mails that have not expired; on an error reply the list is empty rather than an
