@@ -88,10 +88,9 @@ public class UIShopPackage : UIShopItem
             else if ((_item.maxCount - _item.currCount) == 0)
             {
                 countLabel.text = LocalizationManager.instance.GetText("LimitedPurchase");
-                UIButton button = packImage.GetComponentInChildren<UIButton>();
-                if(button != null)
+                if(packButton != null)
                 {
-                    button.isEnabled = false;
+                    packButton.isEnabled = false;
                 }
             }
             else
