@@ -261,14 +261,8 @@ public class UIBossUnit : UIUnit
         if (condObj.IsDebuff())
         {
             if(remove)
-            {
                 condObj.Remove();
-                return null;
-            }
-            else
-            {
-                return null;
-            }
+            return null;
         }
 
         return base._AddCheckCondition(condObj, remove);

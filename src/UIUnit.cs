@@ -1391,10 +1391,8 @@ public class UIUnit : MonoBehaviour {
 			if(immuneDebuff.condType == UnitCondition.ImmuneDebuff)
 				immuneDebuff.Use(0);
 			
-			if(remove) {
+			if(remove)
 				condObj.Remove();
-				return null;
-			}
 			return null;
 		}
 
@@ -1416,10 +1414,8 @@ public class UIUnit : MonoBehaviour {
 			return condObj;
 		}
 
-		if(remove) {
+		if(remove)
 			condObj.Remove();
-			return null;
-		}
 
 		return null;
 		
