@@ -80,9 +80,7 @@ public class UIIcePickProjectile : UIThrowDownProjectile
             SoundManager.instance.Play(gameObject, attackSoundName);
         }
 
-        // Explosion covers explodeAreaType but uses attackAreaSize, the same size as the flight
-        // check.
-        List<UIUnit> targetUnits = UnitManager.instance.GetUnitListByArea(targetTeams, currLoc, explodeAreaType, attackAreaSize);
+        List<UIUnit> targetUnits = UnitManager.instance.GetUnitListByArea(targetTeams, currLoc, explodeAreaType, explodeAreaSize);
         for (int a = 0; a < targetUnits.Count; ++a)
         {
             if (string.IsNullOrEmpty(attackEffectName) == false)

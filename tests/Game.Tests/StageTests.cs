@@ -34,6 +34,17 @@ public class StageTests {
 			StageNormalManager stage = Play(LobbyLayout.Open(), "Stage0001");
 			// The two spawn rows at 2 s are one frame: both lanes' monsters came in together.
 			Assert.Equal(new[] { "Unit201", "Unit203" }, Monsters().Select(u => u.unitInfo.no).OrderBy(n => n));
+			// An ice pick landing on one monster explodes over its explode area, which takes in both lanes.
+			Assert.True(EngineHost.RunUntil(() => Monsters().All(u => u.isTargettable), 10f));
+			Dictionary<UIUnit, long> lives = Monsters().ToDictionary(u => u, u => u.currLife);
+			UIIcePickProjectile pick = new GameObject("IcePick").AddComponent<UIIcePickProjectile>();
+			pick.targetTeams = new[] { Team.Enemy };
+			pick.attackDamage = 1;
+			pick.explodeAreaType = AreaType.Square;
+			pick.explodeAreaSize = new Vector2(9f, 2f);
+			pick.startLocation = pick.targetLocation = lives.Keys.First().currLocation;
+			EngineHost.Step();
+			Assert.All(lives, pair => Assert.True(pair.Key.currLife < pair.Value));
 			// A push on a monster stunned for longer ends at once, and the next push is taken.
 			UIUnit monster = Monsters()[0];
 			monster.AddCondition(UnitCondition.Stunned, 10f);
