@@ -65,9 +65,8 @@ public class UIWeeklyInfo : UIBase {
                 rewardViews[i].GetComponent<UIItemView>().item = itemList[i];
             }
         }
-        // Entries are paired with stageList by index, and the level shown is index+1. stageList
-        // needs at least as many entries as stagesInfo.
-        for (int i = 0; i < stagesInfo.Length; i++) {
+        // Entries are paired with stageList by index, and the level shown is index+1.
+        for (int i = 0; i < stagesInfo.Length && i < stageList.Count; i++) {
             stagesInfo[i].InitStage(i+1, stageList[i]);
         }
     }

@@ -108,7 +108,21 @@ public class DungeonTests {
 	[Fact]
 	public void AWeeklyDungeonStartsFreeAndFallsWithItsBossWithTheRewardsApplied() {
 		using (GameHarness game = GameHarness.Launch()) {
-			StageWeeklyManager stage = StartWeekly(LobbyLayout.Open());
+			MainUIManager lobby = LobbyLayout.Open();
+			// A weekly dungeon of fewer stages than the panel has stage rows leaves the last row as it is.
+			UIWeeklyInfo weekly = LobbyLayout.Screen<UIWeeklyInfo>(lobby.transform);
+			weekly.monsterListView = LobbyLayout.Child<UIMonsterList>(weekly.transform);
+			foreach (GameObject view in weekly.rewardViews)
+				view.AddComponent<UIItemView>();
+			weekly.stagesInfo = Enumerable.Range(0, 4).Select(i => LobbyLayout.Child<UIDungeonStage>(weekly.transform)).ToArray();
+			lobby.weeklyPanel = weekly;
+			UIDungeonInfo info = LobbyLayout.Prefab<UIDungeonInfo>();
+			info.dungeonNo = "Region1101";
+			lobby.OnSelectWeekly(info);
+			Assert.Equal("3" + LocalizationManager.instance.GetText("StageLevel"), weekly.stagesInfo[2].levelLabel.text);
+			Assert.True(string.IsNullOrEmpty(weekly.stagesInfo[3].levelLabel.text));
+
+			StageWeeklyManager stage = StartWeekly(lobby);
 			Assert.Equal("Stage1101", GAMEManager.instance.currDungeon.stageNo);
 			Assert.Equal("WeekBackground", SoundManager.instance.currBGSound);
 			long elements = Count(ItemType.Element, "Fire");
