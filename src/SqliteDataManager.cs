@@ -166,8 +166,8 @@ public class SqliteDataManager : DataManager {
 	}
 
 	/// <summary>
-	/// Loads the full profile into User.instance. If no usable row was read, it writes the current
-	/// in-memory profile back and calls itself again.
+	/// Loads the full profile into User.instance. If the row read was not usable, it writes the
+	/// current in-memory profile back and calls itself again; with no row it returns the profile.
 	/// </summary>
 	public override User GetUserInfo() {
 		if( !User.hasInitialData ) GAMEManager.instance.user = GetInitialData();
@@ -185,9 +185,11 @@ public class SqliteDataManager : DataManager {
 			"left outer join TB_Local_UserLevelInfo t2 on t1.UserLevel = t2.UserLevel;";
 
 		User tmpUser = User.instance;
+		bool hasRow = false;
 		try {
 			reader = dbAccess.ExecuteQuery( sql );
-			if( reader.Read() ) {
+			hasRow = reader.Read();
+			if( hasRow ) {
 				tmpUser.userId = reader.GetValue( 0 ).ToString();
 				tmpUser.deviceId = reader.GetValue( 1 ).ToString();
 				tmpUser.nickName = reader.GetValue( 2 ).ToString();
@@ -220,9 +222,7 @@ public class SqliteDataManager : DataManager {
 			return tmpUser;
 		}
 
-		// If UpdateUserInfo matches no row, isInit never becomes true and this recursion does not
-		// terminate.
-		if( !User.isInit ) {
+		if( !User.isInit && hasRow ) {
 			UpdateUserInfo( tmpUser );
 			tmpUser = GetUserInfo();
 		}
@@ -1275,8 +1275,8 @@ public class SqliteDataManager : DataManager {
 			dbAccess.CloseSqlConnection( false );
 			return new Coin();
 		}
-		// A missing row caches an empty coinNo. A second miss then throws on the duplicate key.
-		cachedCoinList.Add( coin.coinNo, coin );
+		// A missing row leaves sides null and is not cached.
+		if( coin.sides != null )	cachedCoinList.Add( coin.coinNo, coin );
 
 		return coin;
 	}
@@ -1471,8 +1471,8 @@ public class SqliteDataManager : DataManager {
 			return null;
 		}
 
-		// Dequeue throws when the refill query found no Bronze units.
-		if( rank == CoinRank.Bronze )		soulStone = ItemManager.instance.soulStoneQueue.Dequeue();
+		// The queue stays empty when the refill query found no Bronze units, so null is returned.
+		if( rank == CoinRank.Bronze && ItemManager.instance.soulStoneQueue.Count > 0 )		soulStone = ItemManager.instance.soulStoneQueue.Dequeue();
 
 		return soulStone;
 	}

@@ -44,6 +44,11 @@ public class DatabaseTests {
 			Assert.Equal(CoinRank.Bronze, coin.rank);
 			Assert.All(coin.sides, s => Assert.NotNull(s));
 			Assert.Equal(new[] { "Coin0001", "Coin0002" }, data.GetDeckUnitCoins().Take(2).Select(c => c.coinNo));
+			// Monsters' magics have no coin.
+			Assert.Equal(string.Empty, data.GetCoinByMagic(data.GetMagic("Magic3011")).coinNo);
+			Assert.Equal(string.Empty, data.GetCoinByMagic(data.GetMagic("Magic3112")).coinNo);
+			// No bronze unit of that element: no soul stone.
+			Assert.Null(data.GetRandomSoul(CoinRank.Bronze, ElementType.Light));
 
 			// The chest numbers a stage's rewards and the free chest are built from are all seeded.
 			for (int i = 1; i <= 4; i++)
@@ -73,6 +78,12 @@ public class DatabaseTests {
 			}
 			DbAccess.instance.CloseSqlConnection(false);
 			Assert.Equal(regions.Count, read);
+
+			// With the user's row gone the profile is read as it is.
+			data.DeleteUserInfo();
+			User.isInit = false;
+			data.GetUserInfo();
+			Assert.False(User.isInit);
 		}
 	}
 
